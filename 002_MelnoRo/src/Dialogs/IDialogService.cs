@@ -1,6 +1,4 @@
 using MelnoRo.Dialogs.Profile;
-using MelnoRo.Dialogs.EnvironmentDialogs;
-using MelnoRo.Dialogs.LoginDialog;
 using MelnoRo.SessionManagement;
 using MelnoRo.DataAccess.DataTransferObjects;
 using MelnoRo.DataAccess.EnvironmentMgt;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using MelnoRo.SessionManagement;
+using RalmeNo.Utilities;
 
 namespace MelnoRo.Dialogs
 {

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
-using MelnoRo.Common;
+using RalmeNo.Utilities;
 using MelnoRo.DataAccess.DataTransferObjects;
 
 namespace MelnoRo.Dialogs.Profile

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using MelnoRo.DataAccess.DataTransferObjects;
+using RalmeNo.Utilities;
 
 namespace MelnoRo.Dialogs.Profile
 {

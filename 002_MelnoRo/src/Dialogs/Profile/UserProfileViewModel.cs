@@ -1,4 +1,5 @@
 using MelnoRo.DataAccess.DataTransferObjects;
+using RalmeNo.Utilities;
 using System.Collections.Generic;
 
 namespace MelnoRo.Dialogs.Profile

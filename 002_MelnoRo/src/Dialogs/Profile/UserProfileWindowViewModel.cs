@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using MelnoRo.SessionManagement;
 using MelnoRo.DataAccess.DataTransferObjects;
+using RalmeNo.Utilities;
 
 namespace MelnoRo.Dialogs.Profile
 {
@@ -672,14 +673,14 @@ namespace MelnoRo.Dialogs.Profile
 
         internal UserControl CreateControl(PersonalInfoViewModel vm)
         {
-            AccRegUserInfo pi = new AccRegUserInfo();
+            PersonalInfo pi = new PersonalInfo();
             pi.DataContext = vm;
             return pi;
         }
 
         internal UserControl CreateControl(AccountInfoViewModel vm)
         {
-            AccRegAccountInfo ai = new AccRegAccountInfo();
+            AccountInfo ai = new AccountInfo();
             ai.DataContext = vm;
             return ai;
         }

@@ -1,0 +1,17 @@
+using System;
+
+namespace MelnoRo.DataAccess.DataTransferObjects
+{
+    /// <summary>
+    /// A session as the service returns it after a login, a validation or a registration.
+    /// </summary>
+    public class SessionTO : TransferObjectBase
+    {
+        public String Identifier { get; set; }
+        /// <summary>
+        /// The catalog site address for this user, which replaces the default host in page URLs.
+        /// </summary>
+        public String Defaulturl { get; set; }
+        public AccountTO Account { get; set; }
+    }
+}
