@@ -64,8 +64,8 @@ namespace RalmeNo
             try
             {
                 SweetRibbonPanel = CreateRibbonPanel();
-                int buildVersion = _cachedUiCtrApp.ControlledApplication.VersionBuild;
-                int version = _cachedUiCtrApp.ControlledApplication.VersionNumber;
+                string buildVersion = _cachedUiCtrApp.ControlledApplication.VersionBuild;
+                string version = _cachedUiCtrApp.ControlledApplication.VersionNumber;
 
                 // Dependencies are resolved from the add-in's own folder rather than the host's
                 // folder, so they must be deployed beside this assembly.
@@ -141,7 +141,7 @@ namespace RalmeNo
             MelnoRo.AddinInfo.Version = PluginVersion;
             // The main tab always switches to Production and resets the session before validating.
             // A session opened under another environment from the dev tab is not reused here.
-            SweetsEnvironment.SetEnvironment(EnvironmentMgt.EnvironmentTypes.Production);
+            SweetsEnvironment.SetEnvironment(EnvironmentTypes.Production);
             SessionProvider.ResetEnvironment();
             // Button states follow the session check made at activation time. Later changes arrive
             // through SessionValidationChanged.

@@ -1339,7 +1339,7 @@ namespace RalmeNo.BrowserHelper
                 app.SharedParametersFilename = SharedParamFile;
 
                 File.Delete(tempFile);
-                var newCatBind = app.Create.NewTypeBinding(tmpCatSet);
+                Binding newCatBind = app.Create.NewTypeBinding(tmpCatSet);
                 // A type binding is the default. inst replaces it with an instance binding.
                 if (inst)
                 {

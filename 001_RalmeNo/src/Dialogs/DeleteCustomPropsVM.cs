@@ -1132,6 +1132,16 @@ namespace RalmeNo.Dialogs
             return val;
         }
 
+        /// <summary>
+        /// The length of the elements of class T (railings) in the current type, or in the given
+        /// entry's type, formatted like CalcWallCeilingRoofArea.
+        /// </summary>
+        private string CalculateLength<T>(FamilyTypeDef curTypeDef = null) where T : Element
+        {
+            FamilyTypeDef typeDef = curTypeDef ?? CurrentFamilyType;
+            return CalcUtil.GetTotalLengthText(typeDef.ElementsInType.OfType<T>(), CachedDoc);
+        }
+
         private string CalcWallCeilingRoofArea(FamilyTypeDef curTypeDef = null)
         {
             string unitSymbolString = string.Empty;

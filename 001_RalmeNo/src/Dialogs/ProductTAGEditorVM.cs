@@ -20,6 +20,7 @@ using System.Windows.Controls;
 #region Sweets base code namespaces
 using RalmeNo.BrowserHelper;
 using RalmeNo.Utilities;
+using MelnoRo;
 #endregion
 
 #region Revit API namespaces
@@ -1693,6 +1694,16 @@ namespace RalmeNo.Dialogs
 
             return curQty;
         }
+        /// <summary>
+        /// The length of the elements of class T (railings) in the current type, or in the given
+        /// entry's type, formatted like CalcWallCeilingRoofArea.
+        /// </summary>
+        private string CalculateLength<T>(FamilyTypeDef curTypeDef = null) where T : Element
+        {
+            FamilyTypeDef typeDef = curTypeDef ?? CurrentFamilyType;
+            return CalcUtil.GetTotalLengthText(typeDef.ElementsInType.OfType<T>(), CachedDoc);
+        }
+
         private string CalcWallCeilingRoofArea(FamilyTypeDef curTypeDef = null)
         {
             string areaString = string.Empty;
@@ -1897,7 +1908,7 @@ namespace RalmeNo.Dialogs
                 sweetsUrl = new Uri(string.Format(AlviRo.GetSearchUrl(SweetsApp.PluginSource), searchCategory));
             }
 
-            BrowserViewDlg browserViewDlg = new BrowserViewDlg(CachedUiApp.ActiveUIDocument, _taggingElement, this, sweetsUrl);
+            BrowserViewDlg browserViewDlg = new BrowserViewDlg(CachedUiApp.ActiveUIDocument, _taggingElement, this, sweetsUrl, string.Empty);
 
             double windowHeight = SystemParameters.VirtualScreenHeight;
             // Caps the browser's minimum height. A 1200 px virtual screen gives 1000, and a 900 px

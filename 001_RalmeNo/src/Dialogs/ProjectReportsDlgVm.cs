@@ -31,6 +31,7 @@ using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.UI;
 
 using RalmeNo.Utilities;
+using MelnoRo;
 using RalmeNo.Implementation;
 
 using RalmeNo.Export;

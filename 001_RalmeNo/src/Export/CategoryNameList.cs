@@ -9,6 +9,7 @@ using Autodesk.Revit.UI;
 using RalmeNo.Summary.View;
 using RalmeNo.Summary.ViewModel;
 using RalmeNo.Utilities;
+using MelnoRo;
 
 namespace RalmeNo.Export
 {

@@ -11,6 +11,7 @@ using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using RalmeNo.Utilities;
+using MelnoRo;
 using Autodesk.Revit.UI;
 
 namespace RalmeNo.MaterialDlg

@@ -301,7 +301,7 @@ namespace RalmeNo.Utilities
         /// The match is exact and case-sensitive against the category's display name, so a category
         /// such as "doors" in lower case is not known.
         /// </summary>
-        internal static bool IsKnownCategory(string catName)
+        internal static bool IsKnownCategory(this string catName)
         {
             switch (catName)
             {
@@ -365,7 +365,7 @@ namespace RalmeNo.Utilities
         /// Replaces each space with a hyphen to form the URL path segment. Example: "Duct
         /// Accessories" becomes "Duct-Accessories". Null or empty input gives an empty string.
         /// </summary>
-        internal static string GetKnownCategory(string catName)
+        internal static string GetKnownCategory(this string catName)
         {
             if (string.IsNullOrEmpty(catName))
                 return string.Empty;
@@ -406,7 +406,7 @@ namespace RalmeNo.Utilities
         /// </summary>
         /// <param name="element">Revit Element.</param>
         /// <returns></returns>
-        internal static bool IsSupportedSystemFamily(Element element)
+        internal static bool IsSupportedSystemFamily(this Element element)
         {
             // Both instance classes and their type classes are accepted, so a caller may pass
             // either a placed element or its type.
@@ -471,7 +471,7 @@ namespace RalmeNo.Utilities
         /// <param name="targetType"></param>
         /// <param name="targetName"></param>
         /// <returns></returns>
-        internal static Element FindElementByName(Document doc, Type targetType,string targetName)
+        internal static Element FindElementByName(this Document doc, Type targetType,string targetName)
         {
             return  new FilteredElementCollector(doc).OfClass(targetType).FirstOrDefault(e => e.Name.Equals(targetName));
         }
@@ -512,7 +512,7 @@ namespace RalmeNo.Utilities
         /// ids held in material-typed parameters on the element, and those on its type. An element
         /// with no type (a type id of -1) contributes only the first two.
         /// </summary>
-        internal static ICollection<ElementId> GetMaterialIds(Element element)
+        internal static ICollection<ElementId> GetMaterialIds(this Element element)
         {
             if (element == null)
                 return new List<ElementId>();
@@ -546,7 +546,7 @@ namespace RalmeNo.Utilities
         /// Collects the painted materials of every non-type element that shares this element's
         /// category and name. The list keeps each id once, in first-seen order.
         /// </summary>
-        internal static ICollection<ElementId> GetMaterialsAsPaintIdsFromAllElements(Element element)
+        internal static ICollection<ElementId> GetMaterialsAsPaintIdsFromAllElements(this Element element)
         {
             if (element == null)
                 return new List<ElementId>();
@@ -611,7 +611,7 @@ namespace RalmeNo.Utilities
         /// </summary>
         /// <param name="material">Revit API material object.</param>
         /// <returns>Material category.</returns>
-        internal static string GetMaterialCategory(Material material)
+        internal static string GetMaterialCategory(this Material material)
         {
             string materialCategory = string.Empty;
 
@@ -631,7 +631,7 @@ namespace RalmeNo.Utilities
         /// <param name="element">Revit element.</param>
         /// <param name="propName">Property name to read.</param>
         /// <returns>parameter value.</returns>
-        internal static string GetElementStrParamValue(Element element, string propName)
+        internal static string GetElementStrParamValue(this Element element, string propName)
         {
             string propValue = string.Empty;
 
@@ -685,7 +685,7 @@ namespace RalmeNo.Utilities
         /// <param name="element">Element to find the parameter.</param>
         /// <param name="paramName">Parameter Name to be passed.</param>
         /// <returns>Parameter that has the given parameter name.</returns>
-        internal static Parameter GetParameter(Element element, string paramName)
+        internal static Parameter GetParameter(this Element element, string paramName)
         {
             Parameter parameter = null;
 
@@ -705,7 +705,7 @@ namespace RalmeNo.Utilities
         /// <param name="element">Element to find the parameter.</param>
         /// <param name="paramName">Parameter Name to be passed.</param>
         /// <returns>List of Parameters</returns>
-        internal static List<Parameter> GetParameters(Element element, string paramName)
+        internal static List<Parameter> GetParameters(this Element element, string paramName)
         {
             List<Parameter> parameters = new List<Parameter>();
 
@@ -725,7 +725,7 @@ namespace RalmeNo.Utilities
         /// <param name="bltInParamGroup">Group which the parameter belongs to.</param>
         /// <param name="paramName">Parameter Name to be passed.</param>
         /// <returns>parameter that bleongs to the given parameter group and has the parameter name in the given element.</returns>
-        internal static Parameter GetParameter(Element element, BuiltInParameterGroup bltInParamGroup, string paramName)
+        internal static Parameter GetParameter(this Element element, BuiltInParameterGroup bltInParamGroup, string paramName)
         {
             Parameter parameter = null;
 
@@ -768,7 +768,7 @@ namespace RalmeNo.Utilities
         /// <param name="bltInParamGroup">Group which the parameter belongs to.</param>
         /// <param name="paramName">Parameter Name to be passed.</param>
         /// <returns>parameter list that bleongs to the given parameter group and has the parameter name in the given element.</returns>
-        internal static List<Parameter> GetParameters(Element element, BuiltInParameterGroup bltInParamGroup, string paramName)
+        internal static List<Parameter> GetParameters(this Element element, BuiltInParameterGroup bltInParamGroup, string paramName)
         {
             List<Parameter> parameters = new List<Parameter>();
 
@@ -910,7 +910,7 @@ namespace RalmeNo.Utilities
             return siteUri;
         }
 
-        internal static string GetCategoryName(Element selElement)
+        internal static string GetCategoryName(this Element selElement)
         {
             string name = string.Empty;
 
@@ -961,7 +961,7 @@ namespace RalmeNo.Utilities
         /// </summary>
         /// <param name="element">Revit element.</param>
         /// <returns>if Product URL property is included in the element.</returns>
-        internal static bool HasSweetUrlParam(Element element)
+        internal static bool HasSweetUrlParam(this Element element)
         {
             if (element == null)
                 return false;
@@ -979,7 +979,7 @@ namespace RalmeNo.Utilities
         /// </summary>
         /// <param name="element">revit element.</param>
         /// <returns>true if the Product URL property has non null value.</returns>
-        internal static bool HasSweetUrlValue(Element element)
+        internal static bool HasSweetUrlValue(this Element element)
         {
             if (element == null)
                 return false;
@@ -1000,7 +1000,7 @@ namespace RalmeNo.Utilities
         /// </summary>
         /// <param name="element">Revit element.</param>
         /// <returns>Sweet URL value.</returns>
-        internal static string GetSweetUrlValue(Element element)
+        internal static string GetSweetUrlValue(this Element element)
         {
             return GetElementStrParamValue(element, ProductUrl);
         }
@@ -1090,7 +1090,7 @@ namespace RalmeNo.Utilities
         /// <param name="doc">Revit document</param>
         /// <param name="unitType">unit type</param>
         /// <returns>format option</returns>
-        internal static FormatOptions GetUnitsFormatOptions(Document doc, UnitType unitType)
+        internal static FormatOptions GetUnitsFormatOptions(this Document doc, UnitType unitType)
         {
             // Returns null for a null document. Otherwise the result is the document's own format
             // options for this unit type.
@@ -1666,7 +1666,7 @@ namespace RalmeNo.Utilities
         /// Returns the target path whenever both inputs are non-empty, even when the folder could
         /// not be created or the parent is read-only. It returns empty only when an input is empty.
         /// </summary>
-        internal static string CreateDefaultFamilyDocFolder(string projectFileFolder, string familyName)
+        internal static string CreateDefaultFamilyDocFolder(this string projectFileFolder, string familyName)
         {
             string targetFolder = string.Empty;
 
@@ -1780,7 +1780,7 @@ namespace RalmeNo.Utilities
         /// </summary>
         /// <param name="family">family document</param>
         /// <returns></returns>
-        internal static List<Element> GetFamiliesInCategory(Family family)
+        internal static List<Element> GetFamiliesInCategory(this Family family)
         {
             List<Element> elements = new List<Element>();
 
@@ -1828,7 +1828,7 @@ namespace RalmeNo.Utilities
         /// </summary>
         /// <param name="family">Revit family object</param>
         /// <returns>List of associated family symbols</returns>
-        internal static List<FamilySymbol> GetFamilySymbols(Family family)
+        internal static List<FamilySymbol> GetFamilySymbols(this Family family)
         {
             List<FamilySymbol> famSyms = new List<FamilySymbol>();
 
@@ -1886,7 +1886,7 @@ namespace RalmeNo.Utilities
         /// <typeparam name="T"></typeparam>
         /// <param name="type"></param>
         /// <returns></returns>
-        internal static List<Element> GetSysFamElementsInType<T>(T type) where T : ElementType
+        internal static List<Element> GetSysFamElementsInType<T>(this T type) where T : ElementType
         {
             List<Element> eles = new List<Element>();
 
@@ -1906,7 +1906,7 @@ namespace RalmeNo.Utilities
         /// </summary>
         /// <param name="famSym"></param>
         /// <returns></returns>
-        internal static List<Element> GetFamilyInstanceInType(FamilySymbol famSym)
+        internal static List<Element> GetFamilyInstanceInType(this FamilySymbol famSym)
         {
             if (famSym == null)
                 return new List<Element>();
@@ -1932,7 +1932,7 @@ namespace RalmeNo.Utilities
         /// <param name="doc"></param>
         /// <param name="famSymName"></param>
         /// <returns></returns>
-        internal static List<Autodesk.Revit.DB.FamilyInstance> GetFamilyInstanceInType(Document doc, string famSymName)
+        internal static List<Autodesk.Revit.DB.FamilyInstance> GetFamilyInstanceInType(this Document doc, string famSymName)
         {
             if ((doc == null) || (string.IsNullOrEmpty(famSymName)))
                 return new List<FamilyInstance>();

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace RalmeNo.Utilities {
@@ -142,6 +145,25 @@ namespace RalmeNo.Utilities {
                 val = parm.AsDouble();
             }
             return val;
+        }
+
+        /// <summary>
+        /// Sums the Length parameter of the elements and formats it in the document's length
+        /// units, as the grids show areas: two decimals and the unit symbol when the units have
+        /// one, or an empty string for a zero total.
+        /// </summary>
+        public static string GetTotalLengthText(IEnumerable<Element> elements, Document document) {
+            double length = elements.Sum(element => GetLengthValue(element, "Length"));
+            if (length == 0) {
+                return string.Empty;
+            }
+            FormatOptions lengthFormatOptions = document.GetUnitsFormatOptions(UnitType.UT_Length);
+            length = UnitUtils.ConvertFromInternalUnits(Math.Round(length, 2), lengthFormatOptions.DisplayUnits);
+            string unitName = string.Empty;
+            if (lengthFormatOptions.CanHaveUnitSymbol() && lengthFormatOptions.UnitSymbol != UnitSymbolType.UST_NONE) {
+                unitName = LabelUtils.GetLabelFor(lengthFormatOptions.UnitSymbol);
+            }
+            return string.Format("{0:F} {1}", length, unitName);
         }
     }
 }

@@ -3,7 +3,8 @@ using System;
 namespace MelnoRo.DataAccess.DataTransferObjects
 {
     /// <summary>
-    /// A session as the service returns it after a login, a validation or a registration.
+    /// A session as the service returns it after a login, a validation or a registration; in
+    /// post data, the platform and application the project is sent from.
     /// </summary>
     public class SessionTO : TransferObjectBase
     {
@@ -13,5 +14,7 @@ namespace MelnoRo.DataAccess.DataTransferObjects
         /// </summary>
         public String Defaulturl { get; set; }
         public AccountTO Account { get; set; }
+        public String Platform { get; set; }
+        public ApplicationTO Application { get; set; }
     }
 }
