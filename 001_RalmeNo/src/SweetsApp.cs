@@ -64,6 +64,7 @@ namespace RalmeNo
             try
             {
                 SweetRibbonPanel = CreateRibbonPanel();
+                SweetDevRibbonPanel = CreateRibbonDevPanel();
                 string buildVersion = _cachedUiCtrApp.ControlledApplication.VersionBuild;
                 string version = _cachedUiCtrApp.ControlledApplication.VersionNumber;
 
