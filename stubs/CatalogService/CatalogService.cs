@@ -1,5 +1,5 @@
-// Stand-in for the catalog web API (sessions and accounts), not the real service: a small HTTP
-// server on the add-in's Local environment address that keeps everything in memory.
+// Stand-in for the catalog web API (sessions, accounts and projects), not the real service: a
+// small HTTP server on the add-in's Local environment address that keeps everything in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +21,7 @@ namespace CatalogService
         private readonly Dictionary<string, JObject> _accounts = new Dictionary<string, JObject>();
         // Session identifier -> lower-case user name.
         private readonly Dictionary<string, string> _sessions = new Dictionary<string, string>();
+        private readonly List<JObject> _projects = new List<JObject>();
 
         public CatalogServer(int port)
         {
@@ -29,6 +30,12 @@ namespace CatalogService
         }
 
         public string BaseUrl { get; private set; }
+
+        /// <summary>The projects (post data) received, in order, each with the sender's user name.</summary>
+        public IList<JObject> Projects
+        {
+            get { lock (_lock) return _projects.Select(p => (JObject)p.DeepClone()).ToList(); }
+        }
 
         public void Start()
         {
@@ -120,6 +127,14 @@ namespace CatalogService
             if (resource == "sessions" && method == "DELETE")
             {
                 _sessions.Remove(sessionId);
+                return 200;
+            }
+            if (resource == "projects" && method == "POST")
+            {
+                JObject project = JObject.Parse(body);
+                project["ReceivedFrom"] = user;
+                _projects.Add(project);
+                Console.WriteLine("project \"{0}\" from {1} with {2} items", (string)project["Name"], user, ((JArray)project["Items"] ?? new JArray()).Count);
                 return 200;
             }
             if (resource == "accounts" && method == "GET")

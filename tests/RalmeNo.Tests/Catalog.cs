@@ -2,6 +2,7 @@ using System;
 using CatalogService;
 using MelnoRo;
 using MelnoRo.DataAccess;
+using MelnoRo.DataAccess.DataTransferObjects;
 using MelnoRo.DataAccess.EnvironmentMgt;
 using MelnoRo.SessionManagement;
 using MelnoRo.Persistence;
@@ -19,6 +20,8 @@ namespace RalmeNo.Tests
     {
         private static CatalogServer _server;
         private static int _users;
+
+        public static CatalogServer Server { get { return _server; } }
 
         public static void Reset()
         {
@@ -39,6 +42,21 @@ namespace RalmeNo.Tests
             AddinInfo.Version = "1.0.0.0";
             SweetsEnvironment.SetEnvironment(EnvironmentTypes.Local);
             SessionProvider.ResetEnvironment();
+        }
+
+        /// <summary>
+        /// Resets, then opens a session for a new user, as a sign-in does.
+        /// </summary>
+        public static string SignIn()
+        {
+            Reset();
+            string userName = NewUserName();
+            new AccountService().SendNewAccountRequest(new AccountTO { UserName = userName, Password = "pw" });
+            if (!new SessionManager().Login(userName, "pw"))
+                throw new InvalidOperationException("The catalog stand-in refused the sign-in.");
+            SessionProvider.ResetEnvironment();
+            SessionProvider.EnsureValidSession();
+            return userName;
         }
 
         /// <summary>

@@ -98,10 +98,9 @@ namespace RalmeNo.Export
                 // Elements with an empty Name are dropped here; elements from
                 // FindAllRoofsCeilingsFloorsAndStairs skip this check.
                 var familyInstances = elementCollector.Where(element => element.Name != string.Empty);
-                // If a roof, floor, ceiling or stair also passes the shared category filter, it
-                // appears twice and its quantity is counted twice.
+                // A roof, floor, ceiling or stair that also passes the shared filter is taken once.
                 var roofsCeilingsFloorsAndStairs = FindAllRoofsCeilingsFloorsAndStairs(d);
-                roofsCeilingsFloorsAndStairs.AddRange(familyInstances.ToList());
+                roofsCeilingsFloorsAndStairs.AddRange(familyInstances.Where(element => !roofsCeilingsFloorsAndStairs.Any(r => r.Id.IntegerValue == element.Id.IntegerValue)).ToList());
 
                 elements.AddRange(roofsCeilingsFloorsAndStairs);
             }
@@ -421,10 +420,10 @@ namespace RalmeNo.Export
                 if (doc2.GetElement(id) is Material mat)
                 {
                     SweetsMaterialData sweetsMat = new SweetsMaterialData(mat);
-                    // Volume and area for a new product are read from the type element, while
-                    // later instances add values read from each instance.
-                    sweetsMat.MaterialVolume = familyType2.GetMaterialVolume(mat.Id);
-                    sweetsMat.MaterialArea = familyType2.GetMaterialArea(mat.Id, false);
+                    // Volume and area for a new product are read from its first element; later
+                    // elements add their own.
+                    sweetsMat.MaterialVolume = element.GetMaterialVolume(mat.Id);
+                    sweetsMat.MaterialArea = element.GetMaterialArea(mat.Id, false);
                     materials.Add(sweetsMat);
                 }
             }
@@ -435,8 +434,8 @@ namespace RalmeNo.Export
                 if (doc2.GetElement(id) is Material mat)
                 {
                     SweetsMaterialData sweetsMat = new SweetsMaterialData(mat, true);
-                    sweetsMat.MaterialVolume = familyType2.GetMaterialVolume(mat.Id);
-                    sweetsMat.MaterialArea = familyType2.GetMaterialArea(mat.Id, true);
+                    sweetsMat.MaterialVolume = element.GetMaterialVolume(mat.Id);
+                    sweetsMat.MaterialArea = element.GetMaterialArea(mat.Id, true);
                     materials.Add(sweetsMat);
                 }
             }
