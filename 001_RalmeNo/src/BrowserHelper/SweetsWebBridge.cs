@@ -760,9 +760,8 @@ namespace RalmeNo.BrowserHelper
                         var imgParam = familyManager.GetParameters().FirstOrDefault(
                             p => p.Definition.Name == AlviRo.TypeImage);
 
-                        // The lookup reads the type found by name. When the type was created just
-                        // above instead, this value is null.
-                        var elementId = foundFamilyType.AsElementId(imgParam);
+                        // The current type is the one found by name or the one just created.
+                        var elementId = familyManager.CurrentType.AsElementId(imgParam);
 
                         var imgType = familyDoc.GetElement(elementId) as ImageType;
 
@@ -836,7 +835,7 @@ namespace RalmeNo.BrowserHelper
                         var imgParam = familyManager.GetParameters().FirstOrDefault(
                             p => p.Definition.Name == AlviRo.TypeImage);
 
-                        var elementId = foundFamilyType.AsElementId(imgParam);
+                        var elementId = familyManager.CurrentType.AsElementId(imgParam);
 
                         var imgType = familyDoc.GetElement(elementId) as ImageType;
 

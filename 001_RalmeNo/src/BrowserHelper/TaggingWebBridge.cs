@@ -914,7 +914,7 @@ namespace RalmeNo.BrowserHelper
                         }
 
                         var url = familyManager.GetParameters().FirstOrDefault(p => p.Definition.Name == AlviRo.TypeImage);
-                        var id = rootVolumeFamilyType.AsElementId(url);
+                        var id = familyManager.CurrentType.AsElementId(url);
                         var iType = familyDoc.GetElement(id) as ImageType;
                         if (iType != null)
                         {
@@ -978,7 +978,7 @@ namespace RalmeNo.BrowserHelper
                         }
 
                         var url = familyManager.GetParameters().FirstOrDefault(p => p.Definition.Name == AlviRo.TypeImage);
-                        var id = rootVolumeFamilyType.AsElementId(url);
+                        var id = familyManager.CurrentType.AsElementId(url);
                         var iType = familyDoc.GetElement(id) as ImageType;
                         if (iType != null)
                         {
@@ -1113,7 +1113,7 @@ namespace RalmeNo.BrowserHelper
                     RawCreateProjectParameter(doc, builtInCategory, true);
                 }
 
-                SetPropsOnRoomElement(doc, element, url, imageurl, mName, pName, cost, code, false);
+                SetPropsOnRoomElement(doc, element, url, imageurl, mName, pName, cost, code, deletePropFeilds);
                 if (element.HasSweetUrlValue())
                 {
                     if (downloadImage && DownloadImageFileForElement(doc.PathName))

@@ -892,7 +892,7 @@ namespace RalmeNo.Dialogs
         /// </summary>
         private void RefreshProductTAGEditor()
         {
-            ProductTAGEditorUC prodTagEditorUC = _parentWindow.Content as ProductTAGEditorUC;
+            DeleteCustomPropsUC prodTagEditorUC = _parentWindow.Content as DeleteCustomPropsUC;
             if (prodTagEditorUC != null)
             {
                 prodTagEditorUC.TaggingItemDataGrid.Items.Refresh();

@@ -324,7 +324,7 @@ namespace RalmeNo.Dialogs
                     return;
                 }
 
-                FamilyTypeDef curTypeDef = FamilyTypeDefsForParentItem.FirstOrDefault(t => t.TypeName.Equals(strParam));
+                FamilyTypeDef curTypeDef = FindTypeDefForRow(FamilyTypeDefsForParentItem, strParam);
                 // A material row is tagged through the type it belongs to, so the target becomes
                 // an element of the parent type.
                 if (SelectedTaggingItem.IsMaterial && curTypeDef != null)
@@ -341,6 +341,24 @@ namespace RalmeNo.Dialogs
 
                 DisplayTagItBrowserWindow();
             }
+        }
+
+        /// <summary>
+        /// The type def of the selected grid row. Material rows show the bare material name, while
+        /// the type defs of materials carry the "Material " or "Material-As Paint-" prefix.
+        /// </summary>
+        private FamilyTypeDef FindTypeDefForRow(List<FamilyTypeDef> typeDefs, string rowName)
+        {
+            if (SelectedTaggingItem.IsMaterial)
+            {
+                string typeDefName = (SelectedTaggingItem.IsPaintMaterial ? MATERIALASPAINT : MATERIAL) + rowName;
+                FamilyTypeDef materialTypeDef = typeDefs.FirstOrDefault(t => t.TypeName.Equals(typeDefName));
+                if (materialTypeDef != null)
+                {
+                    return materialTypeDef;
+                }
+            }
+            return typeDefs.FirstOrDefault(t => t.TypeName.Equals(rowName));
         }
 
         public ICommand ClearProductTAGCommand
@@ -381,7 +399,7 @@ namespace RalmeNo.Dialogs
                     return;
                 }
 
-                FamilyTypeDef curTypeDef = FamilyTypeDefsForParentItem.FirstOrDefault(t => t.TypeName.Equals(strParam));
+                FamilyTypeDef curTypeDef = FindTypeDefForRow(FamilyTypeDefsForParentItem, strParam);
                 if (SelectedTaggingItem.IsMaterial && curTypeDef != null)
                 {
                     string parentName = curTypeDef.ParentTypeDef.TypeName;
@@ -435,7 +453,7 @@ namespace RalmeNo.Dialogs
                     return;
                 }
 
-                FamilyTypeDef curTypeDef = FamilyTypeDefsForNestedItem.FirstOrDefault(t => t.TypeName.Equals(strParam));
+                FamilyTypeDef curTypeDef = FindTypeDefForRow(FamilyTypeDefsForNestedItem, strParam);
                 if (SelectedTaggingItem.IsMaterial && curTypeDef != null)
                 {
                     string parentName = curTypeDef.ParentTypeDef.TypeName;
@@ -484,7 +502,7 @@ namespace RalmeNo.Dialogs
                     return;
                 }
 
-                FamilyTypeDef curTypeDef = FamilyTypeDefsForNestedItem.FirstOrDefault(t => t.TypeName.Equals(strParam));
+                FamilyTypeDef curTypeDef = FindTypeDefForRow(FamilyTypeDefsForNestedItem, strParam);
                 if (SelectedTaggingItem.IsMaterial && curTypeDef != null)
                 {
                     // Nested material rows use their ParentTypeDef link directly, not a lookup by
@@ -535,7 +553,8 @@ namespace RalmeNo.Dialogs
                     {
                         Autodesk.Revit.DB.Family curFam = AlviRo.FindElementByName(CachedDoc, typeof(Family), CurrentFamily.FamilyName) as Family;
                         FamilySymbol curFamType = AlviRo.GetFamilySymbol(curFam, CurrentFamilyType.TypeName);
-                        if (curFamType == null)
+                        // System families have no family symbol; their type is duplicated below.
+                        if (curFamType == null && !_isSystemFamily)
                         {
                             string message = string.Format("Cannot get the current family Type, {0}.", CurrentFamilyType.TypeName);
                             TaskDialog.Show("No current FamilySymbol", message);
@@ -1889,9 +1908,9 @@ namespace RalmeNo.Dialogs
 
             // Path encoding turns spaces into %20 so a category name can sit inside the URL.
             string searchCategory = HttpUtility.UrlPathEncode(knownCategory);
-            // The plugin source is compared case-insensitively. For this source, a search keyword
-            // replaces the category search URL entirely.
-            if (SweetsApp.PluginSource.ToUpper() == "PRODUCTTAG")
+            // Product data and the search box search the product category, compared
+            // case-insensitively; a search keyword replaces the category search URL entirely.
+            if (SweetsApp.PluginSource.ToUpper() == "PRODUCTTAG" || SweetsApp.PluginSource == SweetsApp.PluginSrcSweetsName)
             {
                 sweetsUrl = new Uri(string.Format(AlviRo.SweetsSearchUrl, searchCategory));
 

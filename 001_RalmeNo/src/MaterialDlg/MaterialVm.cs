@@ -300,6 +300,8 @@ namespace RalmeNo.MaterialDlg
                 {
                     IsTaggingToMaterial = true;
                 }
+                // The web bridge reads the choice as the selected tagging item.
+                SelectedTaggingItem = new Dialogs.TaggingItem { Name = SelectedMaterial, IsMaterial = IsTaggingToMaterial };
                 this.DisplayTagItBrowserWindow();
             }
         }

@@ -63,9 +63,16 @@ namespace Autodesk.Revit.DB
         public ElementId LevelId { get; internal set; }
         public ElementId OwnerViewId { get; internal set; }
 
+        /// <summary>
+        /// An instance without a name of its own is called by its type's name, as in Revit.
+        /// </summary>
         public virtual string Name
         {
-            get { return _name; }
+            get
+            {
+                Element type = _name.Length == 0 && Document != null && !(this is ElementType) ? Document.GetElement(_typeId) : null;
+                return type != null ? type.Name : _name;
+            }
             set { _name = value; }
         }
 
@@ -237,8 +244,9 @@ namespace Autodesk.Revit.DB
 
         private bool SetValue(StorageType storage, object value)
         {
+            // A value of another storage type is not taken.
             if (storage != StorageType)
-                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The parameter's storage type is " + StorageType + ", not " + storage + ".");
+                return false;
             if (IsReadOnly)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The parameter is read-only.");
             object old = _value;

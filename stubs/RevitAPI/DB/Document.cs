@@ -339,7 +339,7 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector(Document document, ICollection<ElementId> elementIds)
         {
             _document = document;
-            _elements = elementIds.Select(document.GetElement).Where(e => e != null).ToList();
+            _elements = elementIds.Select(document.GetElement).Where(e => e != null).OrderBy(e => e.Id.IntegerValue).ToList();
         }
 
         public FilteredElementCollector(Document document, ElementId viewId)

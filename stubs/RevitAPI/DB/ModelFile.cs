@@ -167,7 +167,8 @@ namespace Autodesk.Revit.DB
         /// <summary>
         /// A parameter is given as its value (text, a number, true or false, or {"id": n} for an
         /// element id) or as {"value": ..., "type": ParameterType, "group": BuiltInParameterGroup,
-        /// "builtIn": BuiltInParameter, "readOnly": bool}. A name of a built-in parameter (Cost,
+        /// "builtIn": BuiltInParameter, "readOnly": bool, "name": the name when the key cannot be
+        /// it, as for a second parameter of one name}. A name of a built-in parameter (Cost,
         /// Manufacturer, Model, URL, Mark) stands for that parameter unless "builtIn" says INVALID.
         /// </summary>
         internal static void ReadParameters(Element e, JObject parameters)
@@ -181,6 +182,7 @@ namespace Autodesk.Revit.DB
                 else
                     spec = null;
 
+                string name = spec != null && spec["name"] != null ? (string)spec["name"] : p.Name;
                 StorageType storage;
                 object raw = Value(value, out storage);
                 if (spec != null && spec["storage"] != null)
@@ -188,7 +190,7 @@ namespace Autodesk.Revit.DB
 
                 InternalDefinition builtIn = spec != null && spec["builtIn"] != null
                     ? (string)spec["builtIn"] == "INVALID" ? null : BuiltIn.Definition((BuiltInParameter)Enum.Parse(typeof(BuiltInParameter), (string)spec["builtIn"]))
-                    : BuiltIn.Named(p.Name);
+                    : BuiltIn.Named(name);
                 Definition definition;
                 if (builtIn != null && StorageFor(builtIn.ParameterType) == storage)
                 {
@@ -197,10 +199,10 @@ namespace Autodesk.Revit.DB
                 else
                 {
                     ParameterType type = spec != null && spec["type"] != null ? (ParameterType)Enum.Parse(typeof(ParameterType), (string)spec["type"])
-                        : storage == StorageType.ElementId ? (p.Name.Contains("Material") ? ParameterType.Material : p.Name == "Type Image" ? ParameterType.Image : ParameterType.Invalid)
+                        : storage == StorageType.ElementId ? (name.Contains("Material") ? ParameterType.Material : name == "Type Image" ? ParameterType.Image : ParameterType.Invalid)
                         : storage == StorageType.Double ? ParameterType.Number
                         : storage == StorageType.Integer ? ParameterType.YesNo : ParameterType.Text;
-                    definition = new InternalDefinition(p.Name, type, BuiltInParameter.INVALID);
+                    definition = new InternalDefinition(name, type, BuiltInParameter.INVALID);
                 }
                 if (spec != null && spec["group"] != null)
                 {
