@@ -2177,7 +2177,7 @@ namespace RalmeNo.Dialogs
             set
             {
                 mGrossBuildingAreaValue = value;
-                OnPropertyChanged("GrossBuildingAreaText");
+                OnPropertyChanged();
             }
         }
 
@@ -3036,6 +3036,7 @@ namespace RalmeNo.Dialogs
 
                         categoryList.Name = item.Name;
                         categoryList.IsSelectedName = item.IsSelectedName;
+                        categoryList.BuiltInCategories = item.BuildingCategories.ToString();
 
                         if (!string.IsNullOrEmpty(item.SelscheduleName))
                         {
@@ -3122,6 +3123,7 @@ namespace RalmeNo.Dialogs
 
                         categoryList.Name = item.Name;
                         categoryList.IsSelectedName = item.IsSelectedName;
+                        categoryList.BuiltInCategories = item.BuildingCategories.ToString();
 
                         if (!string.IsNullOrEmpty(item.SelscheduleName))
                         {
@@ -3279,6 +3281,11 @@ namespace RalmeNo.Dialogs
                     categoryNameList.Name = item.Name;
                     categoryNameList.IsSelectedName = item.IsSelectedName;
                     categoryNameList.SelscheduleName = item.SelscheduleName;
+                    BuiltInCategory builtInCategory;
+                    if (Enum.TryParse(item.BuiltInCategories, out builtInCategory))
+                    {
+                        categoryNameList.BuildingCategories = builtInCategory;
+                    }
 
                     UIApplication uiApp = _cachedCmdData.Application;
                     Document doc = uiApp.ActiveUIDocument.Document;

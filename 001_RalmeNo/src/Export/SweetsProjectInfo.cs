@@ -368,12 +368,10 @@ namespace RalmeNo.Export
             {
                 return this.mGrossBuildingAreaValue;
             }
-            // This raises "GrossBuildingAreaText" rather than this property's own name, so a
-            // binding to GrossBuildingAreaValue is not refreshed by this setter.
             set
             {
                 this.mGrossBuildingAreaValue = value;
-                this.OnPropertyChanged("GrossBuildingAreaText");
+                this.OnPropertyChanged("GrossBuildingAreaValue");
             }
         }
         public string GrossBuildingAreaUnit
