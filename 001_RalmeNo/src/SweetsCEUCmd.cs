@@ -14,49 +14,8 @@ namespace RalmeNo
     [Regeneration(RegenerationOption.Manual)]
     public class SweetsCEUCmd : IExternalCommand
     {
-        #region Fields
-
-        /// <summary>
-        /// keep commanddata alive for programmatically import still abailable 
-        /// </summary>
-        static ExternalCommandData _cachedCmdData;
-
-        #endregion
-
-        #region Properties
-
-        public static UIApplication CachedUiApp
-        {
-            get
-            {
-                // Null until Execute has been called once.
-                return _cachedCmdData.Application;
-            }
-        }
-
-        public static Autodesk.Revit.ApplicationServices.Application CachedApp
-        {
-            get
-            {
-                return CachedUiApp.Application;
-            }
-        }
-
-        public static Document CachedDoc
-        {
-            get
-            {
-                return CachedUiApp.ActiveUIDocument.Document;
-            }
-        }
-
-        #endregion
-
-        #region Methods
-
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            _cachedCmdData = commandData;
             // Set before the try so the source is recorded even if the command fails.
             SweetsApp.PluginSource = "CEU";
             try
@@ -107,7 +66,5 @@ namespace RalmeNo
             }
             return Result.Succeeded;
         }
-
-        #endregion
     }
 }
