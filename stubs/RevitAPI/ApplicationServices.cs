@@ -37,9 +37,6 @@ namespace Autodesk.Revit.ApplicationServices
         internal ControlledApplication ControlledApplication { get; private set; }
         public Autodesk.Revit.Creation.Application Create { get; private set; }
         public string Username { get; set; }
-        public string VersionNumber { get { return ControlledApplication.VersionNumber; } }
-        public string VersionBuild { get { return ControlledApplication.VersionBuild; } }
-        public string VersionName { get { return ControlledApplication.VersionName; } }
         public DocumentSet Documents { get { return new DocumentSet(_documents); } }
         public string SharedParametersFilename { get; set; }
 

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class ElementId : IComparable<ElementId>, IEquatable<ElementId>
+    public class ElementId : IEquatable<ElementId>
     {
         public ElementId(int id) { IntegerValue = id; }
         public ElementId(BuiltInCategory category) : this((int)category) { }
@@ -19,8 +19,6 @@ namespace Autodesk.Revit.DB
         public bool Equals(ElementId other) { return !ReferenceEquals(other, null) && other.IntegerValue == IntegerValue; }
         public override bool Equals(object obj) { return Equals(obj as ElementId); }
         public override int GetHashCode() { return IntegerValue; }
-        public int Compare(ElementId id) { return IntegerValue.CompareTo(id.IntegerValue); }
-        public int CompareTo(ElementId other) { return Compare(other); }
         public override string ToString() { return IntegerValue.ToString(); }
 
         public static bool operator ==(ElementId a, ElementId b)
@@ -34,7 +32,6 @@ namespace Autodesk.Revit.DB
     {
         public Reference(Element element) { ElementId = element.Id; }
         public ElementId ElementId { get; private set; }
-        public ElementId LinkedElementId { get { return ElementId.InvalidElementId; } }
     }
 
     public abstract class APIObject : IDisposable
@@ -59,7 +56,6 @@ namespace Autodesk.Revit.DB
         public string UniqueId { get; internal set; }
         public Document Document { get; internal set; }
         public Category Category { get; internal set; }
-        public bool IsValidObject { get { return Document != null && Document.Contains(this); } }
         public ElementId LevelId { get; internal set; }
         public ElementId OwnerViewId { get; internal set; }
 
@@ -112,16 +108,11 @@ namespace Autodesk.Revit.DB
             return AllParameters().Where(p => p.Definition.Name == name).ToList();
         }
 
-        public Parameter LookupParameter(string name) { return GetParameters(name).FirstOrDefault(); }
+        internal Parameter LookupParameter(string name) { return GetParameters(name).FirstOrDefault(); }
 
         public Parameter get_Parameter(BuiltInParameter parameterId)
         {
             return AllParameters().FirstOrDefault(p => p.InternalDefinition != null && p.InternalDefinition.BuiltInParameter == parameterId);
-        }
-
-        public Parameter get_Parameter(Definition definition)
-        {
-            return AllParameters().FirstOrDefault(p => p.Definition.Name == definition.Name);
         }
 
         public ICollection<ElementId> GetMaterialIds(bool returnPaintMaterials)
@@ -200,9 +191,6 @@ namespace Autodesk.Revit.DB
         public Definition Definition { get; private set; }
         public StorageType StorageType { get; private set; }
         public bool IsReadOnly { get; internal set; }
-        public bool IsShared { get { return Definition is ExternalDefinition; } }
-        public Guid GUID { get { var e = Definition as ExternalDefinition; return e == null ? Guid.Empty : e.GUID; } }
-        public ElementId Id { get { return Definition.Id; } }
         internal InternalDefinition InternalDefinition { get { return Definition as InternalDefinition; } }
 
         public bool HasValue
@@ -212,7 +200,6 @@ namespace Autodesk.Revit.DB
 
         public string AsString() { return StorageType == StorageType.String ? (string)_value : null; }
         public double AsDouble() { return StorageType == StorageType.Double && _value != null ? (double)_value : 0; }
-        public int AsInteger() { return StorageType == StorageType.Integer && _value != null ? (int)_value : 0; }
 
         public ElementId AsElementId()
         {
@@ -239,7 +226,6 @@ namespace Autodesk.Revit.DB
 
         public bool Set(string value) { return SetValue(StorageType.String, value); }
         public bool Set(double value) { return SetValue(StorageType.Double, value); }
-        public bool Set(int value) { return SetValue(StorageType.Integer, value); }
         public bool Set(ElementId value) { return SetValue(StorageType.ElementId, value); }
 
         private bool SetValue(StorageType storage, object value)
@@ -297,24 +283,19 @@ namespace Autodesk.Revit.DB
 
     public class ExternalDefinition : Definition
     {
-        internal ExternalDefinition(string name, ParameterType parameterType, Guid guid, DefinitionGroup owner)
+        internal ExternalDefinition(string name, ParameterType parameterType, Guid guid)
             : base(name, parameterType)
         {
             GUID = guid;
-            OwnerGroup = owner;
         }
 
         public Guid GUID { get; private set; }
-        public DefinitionGroup OwnerGroup { get; private set; }
-        public bool Visible { get; internal set; }
     }
 
     public class ParameterSet : IEnumerable
     {
         private readonly List<Parameter> _items = new List<Parameter>();
         public bool Insert(Parameter item) { _items.Add(item); return true; }
-        public int Size { get { return _items.Count; } }
-        public bool IsEmpty { get { return _items.Count == 0; } }
         public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
     }
 
@@ -324,8 +305,6 @@ namespace Autodesk.Revit.DB
         public void Insert(string key, Parameter item) { _items[key] = item; }
         public bool Contains(string key) { return _items.ContainsKey(key); }
         public Parameter this[string key] { get { return _items[key]; } }
-        public int Size { get { return _items.Count; } }
-        public bool IsEmpty { get { return _items.Count == 0; } }
         public IEnumerator GetEnumerator() { return _items.Values.GetEnumerator(); }
     }
 
@@ -336,19 +315,11 @@ namespace Autodesk.Revit.DB
             Id = new ElementId((int)builtIn);
             Name = name;
             CategoryType = type;
-            AllowsBoundParameters = type == CategoryType.Model;
         }
 
         public ElementId Id { get; private set; }
         public string Name { get; private set; }
         public CategoryType CategoryType { get; private set; }
-        public bool AllowsBoundParameters { get; private set; }
-        public Category Parent { get { return null; } }
-
-        public static Category GetCategory(Document document, BuiltInCategory categoryId)
-        {
-            return document.Settings.Categories.get_Item(categoryId);
-        }
     }
 
     public class Categories : IEnumerable
@@ -361,8 +332,6 @@ namespace Autodesk.Revit.DB
         [System.Runtime.CompilerServices.IndexerName("Item_")]
         public Category this[BuiltInCategory categoryId] { get { return get_Item(categoryId); } }
         public Category get_Item(BuiltInCategory categoryId) { return _items.FirstOrDefault(c => c.Id.IntegerValue == (int)categoryId); }
-        public Category get_Item(string name) { return _items.FirstOrDefault(c => c.Name == name); }
-        public int Size { get { return _items.Count; } }
         public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
     }
 
@@ -377,9 +346,6 @@ namespace Autodesk.Revit.DB
             return true;
         }
         public bool Contains(Category item) { return _items.Any(c => c.Id.Equals(item.Id)); }
-        public int Size { get { return _items.Count; } }
-        public bool IsEmpty { get { return _items.Count == 0; } }
-        public void Clear() { _items.Clear(); }
         public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
     }
 
@@ -388,7 +354,6 @@ namespace Autodesk.Revit.DB
         private readonly List<Element> _items = new List<Element>();
         public bool Insert(Element item) { _items.Add(item); return true; }
         public int Size { get { return _items.Count; } }
-        public bool IsEmpty { get { return _items.Count == 0; } }
         public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
     }
 

@@ -34,8 +34,8 @@ namespace Autodesk.Revit.DB
         public string Title { get; internal set; }
         public string PathName { get; internal set; }
         public bool IsFamilyDocument { get; private set; }
-        public bool IsLinked { get; internal set; }
-        public bool IsModifiable { get { return _scopes.Any(s => s is Transaction); } }
+        internal bool IsLinked { get; set; }
+        internal bool IsModifiable { get { return _scopes.Any(s => s is Transaction); } }
         public Settings Settings { get; private set; }
         public BindingMap ParameterBindings { get; private set; }
         public FamilyManager FamilyManager { get; private set; }
@@ -150,12 +150,6 @@ namespace Autodesk.Revit.DB
 
         // ---- the stand-in's own model bookkeeping ----
 
-        internal bool Contains(Element element)
-        {
-            Element e;
-            return element.Id != null && _elements.TryGetValue(element.Id.IntegerValue, out e) && ReferenceEquals(e, element);
-        }
-
         internal T AddElement<T>(T element, int id = 0) where T : Element
         {
             if (id == 0) id = _nextId++;
@@ -252,12 +246,6 @@ namespace Autodesk.Revit.DB
 
         public TransactionStatus Commit() { return Finish(true); }
         public TransactionStatus RollBack() { return Finish(false); }
-        public TransactionStatus GetStatus() { return _status; }
-        public bool HasStarted() { return _status != TransactionStatus.Uninitialized; }
-        public bool HasEnded() { return _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack; }
-        public bool IsValidObject { get { return true; } }
-        public string GetName() { return Name; }
-        public void SetName(string name) { Name = name; }
 
         private TransactionStatus Finish(bool commit)
         {
@@ -278,20 +266,12 @@ namespace Autodesk.Revit.DB
     public class Transaction : ChangeScope
     {
         public Transaction(Document document, string name) : base(document, name) { }
-        public Transaction(Document document) : base(document, "Transaction") { }
-        public TransactionStatus Start(string transactionName) { Name = transactionName; return Start(); }
     }
 
     public class TransactionGroup : ChangeScope
     {
         public TransactionGroup(Document document, string name) : base(document, name) { }
-        public TransactionGroup(Document document) : base(document, "Group") { }
         public TransactionStatus Assimilate() { return Commit(); }
-    }
-
-    public class SubTransaction : ChangeScope
-    {
-        public SubTransaction(Document document) : base(document, "Sub") { }
     }
 
     public class SaveAsOptions
@@ -318,8 +298,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Document> _items;
         internal DocumentSet(List<Document> items) { _items = items; }
-        public int Size { get { return _items.Count; } }
-        public bool IsEmpty { get { return _items.Count == 0; } }
         public IEnumerator GetEnumerator() { return _items.ToList().GetEnumerator(); }
     }
 
@@ -447,16 +425,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<ElementFilter> _filters;
         public LogicalOrFilter(IList<ElementFilter> filters) : base(false) { _filters = filters.ToList(); }
-        public LogicalOrFilter(ElementFilter filter1, ElementFilter filter2) : base(false) { _filters = new List<ElementFilter> { filter1, filter2 }; }
         internal override bool Test(Element element) { return _filters.Any(f => f.PassesElement(element)); }
-    }
-
-    public class LogicalAndFilter : ElementFilter
-    {
-        private readonly List<ElementFilter> _filters;
-        public LogicalAndFilter(IList<ElementFilter> filters) : base(false) { _filters = filters.ToList(); }
-        public LogicalAndFilter(ElementFilter filter1, ElementFilter filter2) : base(false) { _filters = new List<ElementFilter> { filter1, filter2 }; }
-        internal override bool Test(Element element) { return _filters.All(f => f.PassesElement(element)); }
     }
 
     // ---------------------------------------------------------------- parameter bindings
@@ -475,20 +444,18 @@ namespace Autodesk.Revit.DB
     public class TypeBinding : ElementBinding
     {
         public TypeBinding(CategorySet categories) : base(categories) { }
-        public TypeBinding() : base(new CategorySet()) { }
     }
 
     public class InstanceBinding : ElementBinding
     {
         public InstanceBinding(CategorySet categories) : base(categories) { }
-        public InstanceBinding() : base(new CategorySet()) { }
     }
 
     /// <summary>
     /// The project parameters. The elements of a bound category (its types for a type binding,
     /// its instances otherwise) carry the parameter, each with its own value.
     /// </summary>
-    public class BindingMap : IEnumerable
+    public class BindingMap
     {
         private readonly Document _document;
         private readonly List<KeyValuePair<Definition, Binding>> _bindings = new List<KeyValuePair<Definition, Binding>>();
@@ -507,8 +474,6 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
-        public bool Insert(Definition key, Binding item) { return Insert(key, item, BuiltInParameterGroup.PG_DATA); }
-
         public bool Remove(Definition key)
         {
             int index = _bindings.FindIndex(b => b.Key.Name == key.Name);
@@ -518,12 +483,8 @@ namespace Autodesk.Revit.DB
             _bindings.RemoveAt(index);
             return true;
         }
-        public bool Contains(Definition key) { return _bindings.Any(b => b.Key.Name == key.Name); }
-        public Binding get_Item(Definition key) { return _bindings.Where(b => b.Key.Name == key.Name).Select(b => b.Value).FirstOrDefault(); }
-        public int Size { get { return _bindings.Count; } }
-        public bool IsEmpty { get { return _bindings.Count == 0; } }
+        internal bool Contains(Definition key) { return _bindings.Any(b => b.Key.Name == key.Name); }
         public DefinitionBindingMapIterator ForwardIterator() { return new DefinitionBindingMapIterator(_bindings.ToList()); }
-        public IEnumerator GetEnumerator() { return _bindings.Select(b => b.Value).ToList().GetEnumerator(); }
 
         internal IEnumerable<Parameter> BoundParameters(Element element)
         {
@@ -558,7 +519,7 @@ namespace Autodesk.Revit.DB
         public void Reset() { _index = -1; }
         public bool MoveNext() { return ++_index < _items.Count; }
         public Definition Key { get { return _items[_index].Key; } }
-        public object Current { get { return _items[_index].Value; } }
+
     }
 
     // ---------------------------------------------------------------- shared parameter files
@@ -592,8 +553,7 @@ namespace Autodesk.Revit.DB
             return group;
         }
 
-        public DefinitionGroup get_Item(string name) { return _groups.FirstOrDefault(g => g.Name == name); }
-        public int Size { get { return _groups.Count; } }
+        private DefinitionGroup get_Item(string name) { return _groups.FirstOrDefault(g => g.Name == name); }
         public IEnumerator GetEnumerator() { return _groups.GetEnumerator(); }
     }
 
@@ -618,16 +578,12 @@ namespace Autodesk.Revit.DB
         {
             if (get_Item(options.Name) != null)
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The definition " + options.Name + " already exists.");
-            var definition = new ExternalDefinition(options.Name, options.Type, options.GUID == Guid.Empty ? Guid.NewGuid() : options.GUID, _group)
-            {
-                Visible = options.Visible
-            };
+            var definition = new ExternalDefinition(options.Name, options.Type, Guid.NewGuid());
             _items.Add(definition);
             return definition;
         }
 
-        public Definition get_Item(string name) { return _items.FirstOrDefault(d => d.Name == name); }
-        public int Size { get { return _items.Count; } }
+        private Definition get_Item(string name) { return _items.FirstOrDefault(d => d.Name == name); }
         public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
     }
 
@@ -637,14 +593,9 @@ namespace Autodesk.Revit.DB
         {
             Name = name;
             Type = type;
-            Visible = true;
         }
         public string Name { get; set; }
         public ParameterType Type { get; set; }
-        public Guid GUID { get; set; }
-        public bool Visible { get; set; }
-        public string Description { get; set; }
-        public bool UserModifiable { get; set; }
     }
 
     // ---------------------------------------------------------------- units
@@ -666,7 +617,7 @@ namespace Autodesk.Revit.DB
             return _options.TryGetValue(unitType, out o) ? o : new FormatOptions(DisplayUnitType.DUT_GENERAL);
         }
 
-        public void SetFormatOptions(UnitType unitType, FormatOptions options) { _options[unitType] = options; }
+        internal void SetFormatOptions(UnitType unitType, FormatOptions options) { _options[unitType] = options; }
     }
 
     public class FormatOptions
@@ -674,11 +625,8 @@ namespace Autodesk.Revit.DB
         public FormatOptions(DisplayUnitType displayUnits)
         {
             DisplayUnits = displayUnits;
-            Accuracy = 0.01;
         }
         public DisplayUnitType DisplayUnits { get; set; }
-        public double Accuracy { get; set; }
-        public bool UseDefault { get; set; }
 
         public UnitSymbolType UnitSymbol
         {
@@ -718,10 +666,6 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public static double ConvertToInternalUnits(double value, DisplayUnitType displayUnit)
-        {
-            return value / ConvertFromInternalUnits(1, displayUnit);
-        }
     }
 
     public static class LabelUtils
@@ -737,6 +681,5 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public static string GetLabelFor(BuiltInParameter parameter) { return BuiltIn.Definition(parameter).Name; }
     }
 }

@@ -57,9 +57,6 @@ namespace Autodesk.Revit.DB
         internal string _path;
 
         public ElementId FamilyCategoryId { get { return _categoryId; } }
-        public Category FamilyCategory { get { return Document.Settings.Categories.Cast<Category>().FirstOrDefault(c => c.Id.Equals(_categoryId)); } }
-        public bool IsEditable { get { return true; } }
-        public bool IsInPlace { get { return false; } }
 
         public ISet<ElementId> GetFamilySymbolIds()
         {
@@ -93,7 +90,6 @@ namespace Autodesk.Revit.DB
         }
 
         public Element Host { get; internal set; }
-        public Element SuperComponent { get; internal set; }
         public ICollection<ElementId> GetSubComponentIds() { return new List<ElementId>(_subComponents); }
     }
 
@@ -188,8 +184,6 @@ namespace Autodesk.Revit.DB
         internal List<WallSweepInfo> _sweeps = new List<WallSweepInfo>();
 
         public IList<CompoundStructureLayer> GetLayers() { return new List<CompoundStructureLayer>(_layers); }
-        public int LayerCount { get { return _layers.Count; } }
-        public double GetWidth() { return _layers.Sum(l => l.Width); }
         public IList<WallSweepInfo> GetWallSweepsInfo(WallSweepType wallSweepType) { return _sweeps.Where(s => s.WallSweepType == wallSweepType).ToList(); }
     }
 
@@ -206,15 +200,12 @@ namespace Autodesk.Revit.DB
         public WallSweepInfo(WallSweepType wallSweepType, bool vertical)
         {
             WallSweepType = wallSweepType;
-            IsVertical = vertical;
             MaterialId = ElementId.InvalidElementId;
             ProfileId = ElementId.InvalidElementId;
         }
         public WallSweepType WallSweepType { get; private set; }
-        public bool IsVertical { get; private set; }
         public ElementId MaterialId { get; set; }
         public ElementId ProfileId { get; set; }
-        public int Id { get; set; }
     }
 
     public class Material : Element
@@ -252,23 +243,13 @@ namespace Autodesk.Revit.DB
     public class RevitLinkType : ElementType { }
     public class RevitLinkInstance : Instance { }
 
-    public class Level : Element
-    {
-        public double Elevation { get; internal set; }
-    }
-
-    public class DesignOption : Element
-    {
-        public bool IsPrimary { get; internal set; }
-    }
+    public class Level : Element { }
+    public class DesignOption : Element { }
 
     public class View : Element
     {
         public string ViewName { get { return Name; } set { Name = value; } }
-        public ViewType ViewType { get; internal set; }
     }
-
-    public enum ViewType { Undefined = 0, FloorPlan = 1, CeilingPlan = 2, Elevation = 3, ThreeD = 4, Schedule = 5, DrawingSheet = 6, Report = 8 }
 
     public class TableView : View { }
 

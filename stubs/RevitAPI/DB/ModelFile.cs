@@ -111,11 +111,6 @@ namespace Autodesk.Revit.DB
             {
                 instance._subComponents = Ids(entry["subcomponents"]);
                 if (entry["host"] != null) instance.Host = doc.GetElement(new ElementId((int)entry["host"]));
-                foreach (ElementId sub in instance._subComponents)
-                {
-                    var subInstance = doc.GetElement(sub) as FamilyInstance;
-                    if (subInstance != null) subInstance.SuperComponent = instance;
-                }
             }
             var wall = e as Wall;
             if (wall != null)
@@ -158,8 +153,6 @@ namespace Autodesk.Revit.DB
                 spatial.Area = (double?)entry["area"] ?? 0;
                 spatial.Number = (string)entry["number"];
             }
-            var option = e as DesignOption;
-            if (option != null) option.IsPrimary = (bool?)entry["primary"] ?? false;
             var image = e as ImageType;
             if (image != null) image.SetPath((string)entry["path"]);
         }

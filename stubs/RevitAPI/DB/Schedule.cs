@@ -11,7 +11,6 @@ namespace Autodesk.Revit.DB
     public enum ScheduleFieldType { Instance = 0, ElementType = 1, Count = 2, ViewBased = 3, Formula = 4, Percentage = 5, Room = 6, FromRoom = 7, ToRoom = 8 }
     public enum ScheduleHorizontalAlignment { Left = 0, Center = 1, Right = 2 }
     public enum HorizontalAlignmentStyle { Left = 1, Center = 2, Right = 4 }
-    public enum ScheduleSortOrder { Ascending = 0, Descending = 1 }
 
     public class ScheduleFieldId
     {
@@ -43,17 +42,14 @@ namespace Autodesk.Revit.DB
         {
             FieldId = id;
             Source = source;
-            ColumnHeading = source._name;
             GridColumnWidth = 1.0 / 12;
         }
 
         internal SchedulableField Source { get; private set; }
         public ScheduleFieldId FieldId { get; private set; }
-        public ElementId ParameterId { get { return Source.ParameterId; } }
-        public ScheduleFieldType FieldType { get { return Source.FieldType; } }
-        public string ColumnHeading { get; set; }
+        internal ElementId ParameterId { get { return Source.ParameterId; } }
+        internal ScheduleFieldType FieldType { get { return Source.FieldType; } }
         public bool HasTotals { get; set; }
-        public bool IsHidden { get; set; }
         public double GridColumnWidth { get; set; }
         public ScheduleHorizontalAlignment HorizontalAlignment { get; set; }
         public string GetName() { return Source._name; }
@@ -61,14 +57,8 @@ namespace Autodesk.Revit.DB
 
     public class ScheduleSortGroupField
     {
-        public ScheduleSortGroupField(ScheduleFieldId fieldId) : this(fieldId, ScheduleSortOrder.Ascending) { }
-        public ScheduleSortGroupField(ScheduleFieldId fieldId, ScheduleSortOrder sortOrder)
-        {
-            FieldId = fieldId;
-            SortOrder = sortOrder;
-        }
+        public ScheduleSortGroupField(ScheduleFieldId fieldId) { FieldId = fieldId; }
         public ScheduleFieldId FieldId { get; set; }
-        public ScheduleSortOrder SortOrder { get; set; }
     }
 
     public class ScheduleDefinition
@@ -84,7 +74,6 @@ namespace Autodesk.Revit.DB
             IsItemized = true;
         }
 
-        public ElementId CategoryId { get { return _schedule._categoryId; } }
         public bool IsItemized { get; set; }
         public bool ShowGrandTotal { get; set; }
         public bool ShowGrandTotalCount { get; set; }
@@ -138,8 +127,6 @@ namespace Autodesk.Revit.DB
         public void AddSortGroupField(ScheduleSortGroupField sortGroupField) { _sortGroup.Add(sortGroupField); }
         public IList<ScheduleFieldId> GetFieldOrder() { return _fields.Select(f => f.FieldId).ToList(); }
         public ScheduleField GetField(ScheduleFieldId fieldId) { return _fields.FirstOrDefault(f => f.FieldId.Equals(fieldId)); }
-        public ScheduleField GetField(int index) { return _fields[index]; }
-        public int GetFieldCount() { return _fields.Count; }
     }
 
     public class ViewSchedule : TableView
@@ -150,7 +137,6 @@ namespace Autodesk.Revit.DB
         public ViewSchedule()
         {
             _definition = new ScheduleDefinition(this);
-            ViewType = ViewType.Schedule;
         }
 
         public ScheduleDefinition Definition { get { return _definition; } }
@@ -182,11 +168,6 @@ namespace Autodesk.Revit.DB
             ViewSchedule schedule = document.Create<ViewSchedule>(name, document.Settings.Categories.get_Item(BuiltInCategory.OST_Schedules));
             schedule._categoryId = categoryId;
             return schedule;
-        }
-
-        public static ViewSchedule CreateSchedule(Document document, ElementId categoryId)
-        {
-            return CreateSchedule(document, categoryId, ElementId.InvalidElementId);
         }
 
         public TableData GetTableData() { return new TableData(this); }
@@ -225,8 +206,8 @@ namespace Autodesk.Revit.DB
         internal TableSectionData(ViewSchedule schedule)
         {
             ScheduleDefinition d = schedule.Definition;
-            List<ScheduleField> fields = d._fields.Where(f => !f.IsHidden).ToList();
-            _cells.Add(fields.Select(f => f.ColumnHeading).ToArray());
+            List<ScheduleField> fields = d._fields;
+            _cells.Add(fields.Select(f => f.GetName()).ToArray());
             List<Element> elements = schedule.Rows().ToList();
             IEnumerable<List<Element>> groups;
             if (d.IsItemized)
@@ -253,9 +234,7 @@ namespace Autodesk.Revit.DB
         public int NumberOfRows { get { return _cells.Count; } }
         public int NumberOfColumns { get { return _cells.Count == 0 ? 0 : _cells[0].Length; } }
         public int FirstRowNumber { get { return 0; } }
-        public int LastRowNumber { get { return NumberOfRows - 1; } }
         public int FirstColumnNumber { get { return 0; } }
-        public int LastColumnNumber { get { return NumberOfColumns - 1; } }
 
         public string GetCellText(int row, int column)
         {
@@ -302,7 +281,6 @@ namespace Autodesk.Revit.DB
         {
             int number = document._elements.Values.OfType<ViewSheet>().Count() + 1;
             ViewSheet sheet = document.Create<ViewSheet>("Sheet " + number, null);
-            sheet.ViewType = ViewType.DrawingSheet;
             var titleBlockType = document.GetElement(titleBlockTypeId) as ElementType;
             if (titleBlockType != null)
             {
@@ -316,8 +294,8 @@ namespace Autodesk.Revit.DB
 
     public class ScheduleSheetInstance : Element
     {
-        public ElementId ScheduleId { get; private set; }
-        public XYZ Point { get; private set; }
+        internal ElementId ScheduleId { get; private set; }
+        internal XYZ Point { get; private set; }
 
         public static ScheduleSheetInstance Create(Document document, ElementId viewSheetId, ElementId scheduleId, XYZ origin)
         {

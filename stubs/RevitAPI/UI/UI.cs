@@ -36,13 +36,6 @@ namespace Autodesk.Revit.UI
         {
             get { return Application.ActiveDocument == null ? null : Application.ActiveDocument.UIDocument; }
         }
-        public IntPtr MainWindowHandle { get { return IntPtr.Zero; } }
-        public UIDocument OpenAndActivateDocument(string fileName)
-        {
-            Document doc = Application.OpenDocumentFile(fileName);
-            Application.ActiveDocument = doc;
-            return doc.UIDocument;
-        }
     }
 
     public class UIDocument
@@ -166,7 +159,6 @@ namespace Autodesk.Revit.Attributes
 {
     public enum TransactionMode { Automatic = 0, Manual = 1, ReadOnly = 2 }
     public enum RegenerationOption { Manual = 1 }
-    public enum JournalingMode { UsingCommandData = 0, NoCommandData = 1 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class TransactionAttribute : Attribute
@@ -182,10 +174,4 @@ namespace Autodesk.Revit.Attributes
         public RegenerationOption Option { get; private set; }
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
-    public class JournalingAttribute : Attribute
-    {
-        public JournalingAttribute(JournalingMode mode) { Mode = mode; }
-        public JournalingMode Mode { get; private set; }
-    }
 }
