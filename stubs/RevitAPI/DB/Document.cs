@@ -60,8 +60,6 @@ namespace Autodesk.Revit.DB
 
         public Element GetElement(Reference reference) { return reference == null ? null : GetElement(reference.ElementId); }
 
-        public Element GetElement(string uniqueId) { return _elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId); }
-
         public ICollection<ElementId> Delete(ElementId elementId)
         {
             Element e = GetElement(elementId);
@@ -70,13 +68,6 @@ namespace Autodesk.Revit.DB
             Modify("deleted " + e, () => _elements[elementId.IntegerValue] = e);
             _elements.Remove(elementId.IntegerValue);
             return new List<ElementId> { elementId };
-        }
-
-        public ICollection<ElementId> Delete(ICollection<ElementId> elementIds)
-        {
-            var deleted = new List<ElementId>();
-            foreach (ElementId id in elementIds.ToList()) deleted.AddRange(Delete(id));
-            return deleted;
         }
 
         public Units GetUnits() { return Units; }
@@ -97,8 +88,6 @@ namespace Autodesk.Revit.DB
             Title = Path.GetFileName(filepath);
             Script.Print("Saved " + Title + " to " + filepath);
         }
-
-        public void SaveAs(string filepath) { SaveAs(filepath, new SaveAsOptions()); }
 
         public bool Close(bool saveModified)
         {
@@ -125,12 +114,6 @@ namespace Autodesk.Revit.DB
             familyDocument.Title = name;
             family = FamilyLoader.Load(familyDocument, this, null);
             return true;
-        }
-
-        public bool LoadFamily(string filename)
-        {
-            Family family;
-            return LoadFamily(filename, out family);
         }
 
         /// <summary>Loads this family document into the target project.</summary>
@@ -186,8 +169,6 @@ namespace Autodesk.Revit.DB
             scope.Undo.Add(undo);
             scope.Log.Add(Title + ": " + description);
         }
-
-        internal void Log(string description) { _scopes[_scopes.Count - 1].Log.Add(Title + ": " + description); }
 
         internal void Open(ChangeScope scope)
         {

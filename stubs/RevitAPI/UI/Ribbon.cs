@@ -207,13 +207,6 @@ namespace Autodesk.Revit.UI
         public bool ShowImageAsButton { get; set; }
         public ImageSource Image { get { return (ImageSource)_image; } set { _image = value; } }
         public event EventHandler<Events.TextBoxEnterPressedEventArgs> EnterPressed;
-
-        /// <summary>What the Enter key does in Revit (the stand-in's own).</summary>
-        public void PressEnter(UIApplication application)
-        {
-            if (EnterPressed != null)
-                EnterPressed(this, new Events.TextBoxEnterPressedEventArgs(application));
-        }
     }
 }
 
