@@ -112,6 +112,9 @@ namespace CatalogService
                     return 400;
                 if (_accounts.ContainsKey(name))
                     return 409;
+                // The catalog answers a last name as text, empty when the account was made without one.
+                if (account["LastName"] == null || account["LastName"].Type == JTokenType.Null)
+                    account["LastName"] = string.Empty;
                 _accounts[name] = account;
                 answer = OpenSession(name, site);
                 return 200;

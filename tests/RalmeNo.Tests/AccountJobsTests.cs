@@ -147,18 +147,19 @@ namespace RalmeNo.Tests
         {
             Catalog.Reset();
             string userName = Catalog.NewUserName();
-            new AccountManager().CreateNewAccount(new AccountTO
-            {
-                UserName = userName, Password = "old", FirstName = "Ann", LastName = "Doe", Company = "ACME",
-                SecurityChallenges = new[] { new SecurityChallengeTO { SecurityQuestion = "FAVORITE_SPORTS_TEAM", Answer = "Mets" } }
-            });
+            var wizard = new UserProfileViewModel();
+            wizard.GetAccountViewModel().ValidateEmail(userName, userName);
+            wizard.GetAccountViewModel().ValidatePassword("old", "old");
             var manager = new AccountManager();
+            manager.CreateNewAccount(wizard.ToAccount("Sweets app for Revit"));
 
-            // Step 11: the overview of the stored profile.
-            var profile = new UserProfileViewModel(manager.GetAccount());
-            Assert.Equal("Doe", profile.LastName);
+            // Step 11: the stored profile, loaded and checked as ConfigureStep11 does, then shown.
+            AccountTO loaded = manager.GetAccount();
+            Assert.True(loaded != null && loaded.LastName != null);
+            var profile = new UserProfileViewModel(loaded);
             Assert.Equal(userName, profile.UserName);
             Assert.Equal("What is your favorite sports team?", profile.SecretQuestion);
+            Assert.Equal("Architect/Design Firm", profile.FirmType);
             Assert.False(profile.IsDirty());
 
             // Step 13: a new password; step 15 saves it over a fresh copy of the account.
@@ -173,8 +174,7 @@ namespace RalmeNo.Tests
             AccountTO saved = manager.SaveAccount(stored);
 
             Assert.True(saved.Successful);
-            Assert.Equal("Doe", saved.LastName);
-            Assert.Equal("Mets", saved.SecurityChallenges[0].Answer);
+            Assert.Equal("Sweets app for Revit", saved.SecurityChallenges[0].Answer);
             Assert.True(new SessionManager().Login(userName, "new"));
             Assert.False(new SessionManager().Login(userName, "old"));
         }

@@ -77,7 +77,7 @@ namespace RalmeNo.Commands
         /// <summary>
         /// Opens the site's search page for the keyword, or its home page for an empty keyword.
         /// </summary>
-        public void ExecuteSearch(string keyword)
+        public virtual void ExecuteSearch(string keyword)
         {
             SearchKeyword = keyword;
             Uri siteUri = AlviRo.CreateExternalSearchUrl(_searchURL, _homeURL, keyword);

@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using Autodesk.Revit.Attributes;
 
 namespace RalmeNo.Commands
@@ -13,6 +15,21 @@ namespace RalmeNo.Commands
         public OpenUrl() : base(_homeURL, _searchURL, _name)
         {
 
+        }
+
+        /// <summary>
+        /// Opens the typed address itself, http:// put in front when it has no scheme; an empty
+        /// entry opens the home page.
+        /// </summary>
+        public override void ExecuteSearch(string keyword)
+        {
+            if (string.IsNullOrEmpty(keyword))
+            {
+                base.ExecuteSearch(keyword);
+                return;
+            }
+            SearchKeyword = keyword;
+            Process.Start(new UriBuilder(keyword).Uri.AbsoluteUri);
         }
     }
 }

@@ -30,6 +30,10 @@ namespace MelnoRo.Dialogs.Profile
         public ProfessionalInfoViewModel(AccountTO account)
             : this()
         {
+            _FirmType = account.CompanyType;
+            _IndustryRole = account.IndustryRole;
+            _ProjectTypes = new ProjectTypesViewModel(new List<string>(account.ProjectPreferences));
+            _Licences = new LicensesViewModel(new List<string>(account.LicenseCertifications));
         }
 
         #region Public methods
