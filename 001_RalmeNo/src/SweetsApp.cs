@@ -646,7 +646,7 @@ namespace RalmeNo
             }
             catch (Exception)
             {
-
+                return false;
             }
             return true;
         }

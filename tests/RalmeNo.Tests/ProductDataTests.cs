@@ -82,7 +82,7 @@ namespace RalmeNo.Tests
         }
 
         [Fact]
-        public void KeywordSearch_TakesThePreselectedElementOfAKnownCategory()
+        public void KeywordSearch_TakesThePreselectedElementOfAKnownCategoryAndEndsOnEscape()
         {
             Host host = Open("office.json", 51, 12);
 
@@ -90,6 +90,11 @@ namespace RalmeNo.Tests
 
             Assert.Equal(12, SweetsApp.SelectedElement.Id.IntegerValue);
             Assert.False(Showed("TaskDialog"));
+
+            // Nothing preselected and Escape at the pick: no element for the editor.
+            UIDocument(host).Selection.SetElementIds(new List<ElementId>());
+            Assert.False(SweetsApp.GetSelecetedElement(UIDocument(host)));
+            Assert.True(Showed("-> Escape"));
         }
 
         [Fact]

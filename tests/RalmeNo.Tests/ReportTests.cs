@@ -1,6 +1,11 @@
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using RalmeNo.Dialogs;
+using RalmeNo.Export;
 using RalmeNo.Utilities;
 using RevitHost;
 using Xunit;
@@ -9,7 +14,7 @@ namespace RalmeNo.Tests
 {
     /// <summary>
     /// J4 up to its WPF dialog: the Project Budget parameter that the dialog adds to the project
-    /// information and that closing the dialog writes back.
+    /// information and that closing the dialog writes back, and the report file (.dda).
     /// </summary>
     public class ReportTests
     {
@@ -41,6 +46,25 @@ namespace RalmeNo.Tests
                 update.Commit();
             }
             Assert.Equal(1250.5, AlviRo.GetParameter(doc.ProjectInformation, AlviRo.ProjectBudget).AsDouble());
+        }
+
+        [Fact]
+        public void ReportFile_NamesOnlyTypesItsBinderAcceptsAndOpensAgain()
+        {
+            var info = new ProjectReportInfo { Title = "Office" };
+            info.lProjectInfoCategoryList.Add(new ProjectInfoCategoryList { Name = "Doors", BuiltInCategories = "OST_Doors" });
+            info.PropertyChanged += (sender, e) => { };
+            var file = new MemoryStream();
+
+            // As ProjectReportsDlgVm.Serialize and Deserialize write and read the file.
+            new BinaryFormatter().Serialize(file, info);
+            Assert.DoesNotContain("PropertyChangedEventHandler", Encoding.UTF8.GetString(file.ToArray()));
+            file.Position = 0;
+            var bf = new BinaryFormatter { Binder = new ProjectReportsDlgVm.VersionConfigToNamespaceAssemblyObjectBinder() };
+            var opened = (ProjectReportInfo)bf.Deserialize(file);
+
+            Assert.Equal("Office", opened.Title);
+            Assert.Equal("OST_Doors", opened.lProjectInfoCategoryList.Single().BuiltInCategories);
         }
     }
 }

@@ -1344,7 +1344,9 @@ namespace RalmeNo.Dialogs
                 // Set before the lookup because GetTaggingElement reads
                 // SelectedTaggingItem.IsMaterial to decide whether to step up to the parent entry.
                 SelectedTaggingItem = tgItem;
-                var taggingElem = GetTaggingElement(tgItem.Name);
+                // Rows of the nested grid are looked up among the nested type defs.
+                var typeDefs = SharedFamiliesGridSrc.Contains(tgItem) ? FamilyTypeDefsForNestedItem : FamilyTypeDefsForParentItem;
+                var taggingElem = GetTaggingElement(typeDefs, tgItem.Name);
                 if (taggingElem != null)
                 {
                     TaggingWebBridge webBridge = new TaggingWebBridge(CachedUiApp.ActiveUIDocument, taggingElem, this);
@@ -1356,20 +1358,20 @@ namespace RalmeNo.Dialogs
             }
         }
 
-        private Element GetTaggingElement(string name)
+        private Element GetTaggingElement(List<FamilyTypeDef> typeDefs, string name)
         {
             Element taggingElem = null;
             // Looks up by suffix so a material row, whose tree name carries a "Material " or
             // "Material-As Paint-" prefix, still matches its bare display name; the first entry
             // whose name ends with the text wins, so two entries sharing a suffix resolve to
             // whichever was added first.
-            FamilyTypeDef famTypeDef = FamilyTypeDefsForParentItem.FirstOrDefault(t => t.TypeName.EndsWith(name));
+            FamilyTypeDef famTypeDef = typeDefs.FirstOrDefault(t => t.TypeName.EndsWith(name));
             
             //for materials, we look at the parent list for the parent name - and the child
             if (SelectedTaggingItem.IsMaterial && famTypeDef != null)
             {
                 string parentName = famTypeDef.ParentTypeDef.TypeName;
-                famTypeDef = FamilyTypeDefsForParentItem.FirstOrDefault(t => t.TypeName.Equals(parentName));
+                famTypeDef = typeDefs.FirstOrDefault(t => t.TypeName.Equals(parentName));
             }
 
             if (famTypeDef != null && famTypeDef.ElementsInType.Any())

@@ -386,6 +386,7 @@ namespace RalmeNo.Dialogs
             mOpenxmlfordeserialization = new RelayCommand(p => OpentoDeserialization());
             mSavexmlforserialization = new RelayCommand(p => AddValuetoProjectreportInfo());
             mClosemethod = new RelayCommand(p => Close(MainWindow));
+            mExitMenu = new RelayCommand(p => Exit(MainWindow));
             mSaveasCommand = new RelayCommand(p => AddValuetoProjectreportInfotoselectedFile());
         }
 

@@ -532,6 +532,8 @@ namespace RalmeNo.Export
             }
         }
         // Declare the event 
+        // (kept out of report files, which name only the types their binder accepts)
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         // Create the OnPropertyChanged method to raise the event 
