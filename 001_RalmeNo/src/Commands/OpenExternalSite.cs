@@ -77,14 +77,19 @@ namespace RalmeNo.Commands
         /// <summary>
         /// Opens the site's search page for the keyword, or its home page for an empty keyword.
         /// </summary>
-        public virtual void ExecuteSearch(string keyword)
+        public void ExecuteSearch(string keyword)
         {
             SearchKeyword = keyword;
-            Uri siteUri = AlviRo.CreateExternalSearchUrl(_searchURL, _homeURL, keyword);
+            Uri siteUri = CreateSearchUrl(keyword);
             if (siteUri != null)
             {
                 Process.Start(siteUri.AbsoluteUri);
             }
+        }
+
+        protected virtual Uri CreateSearchUrl(string keyword)
+        {
+            return AlviRo.CreateExternalSearchUrl(_searchURL, _homeURL, keyword);
         }
     }
 }

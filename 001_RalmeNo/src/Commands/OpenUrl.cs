@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using Autodesk.Revit.Attributes;
 
 namespace RalmeNo.Commands
@@ -18,18 +17,12 @@ namespace RalmeNo.Commands
         }
 
         /// <summary>
-        /// Opens the typed address itself, http:// put in front when it has no scheme; an empty
-        /// entry opens the home page.
+        /// The typed address itself, http:// put in front when it has no scheme; an empty entry
+        /// gives the home page.
         /// </summary>
-        public override void ExecuteSearch(string keyword)
+        protected override Uri CreateSearchUrl(string keyword)
         {
-            if (string.IsNullOrEmpty(keyword))
-            {
-                base.ExecuteSearch(keyword);
-                return;
-            }
-            SearchKeyword = keyword;
-            Process.Start(new UriBuilder(keyword).Uri.AbsoluteUri);
+            return string.IsNullOrEmpty(keyword) ? base.CreateSearchUrl(keyword) : new UriBuilder(keyword).Uri;
         }
     }
 }
