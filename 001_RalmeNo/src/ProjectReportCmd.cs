@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows.Controls;
 using Autodesk.Revit.Attributes;
@@ -139,15 +140,18 @@ namespace RalmeNo
                                 projectinfo.IssueDate = content.Date;
                                 projectinfo.OrganizationName = content.Company;
                             }
-                            catch (Exception) { }
+                            catch (Exception ex)
+                            {
+                                TaskDialog.Show("Sweets Project Reports", "The project information could not be saved: " + ex.Message);
+                            }
                             try
                             {
                                 // Keeps only digits and dots, so "$1,250.50" becomes "1250.50" and
-                                // parses as 1250.5. Text with no digits, or several dots, makes
-                                // double.Parse throw and the budget is skipped.
+                                // parses as 1250.5 in any locale. Text with no digits, or several
+                                // dots, makes double.Parse throw and the budget is skipped.
                                 var projectcost =
                                     Regex.Replace(content.ProjectBudget, "[^0-9\\.]+", string.Empty);
-                                var projectbudget = double.Parse(projectcost);
+                                var projectbudget = double.Parse(projectcost, CultureInfo.InvariantCulture);
                                 // The budget is written only when the model already has the
                                 // project parameter and it can be found on project information.
                                 if (AlviRo.HasProjectParameter(doc, AlviRo.ProjectBudget))

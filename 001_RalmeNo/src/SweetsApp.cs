@@ -539,7 +539,7 @@ namespace RalmeNo
 
             RibbonPanel debugPanel = _cachedUiCtrApp.CreateRibbonPanel(sweetsDevRibbonName, "Debug");
             // BELSADEX Search
-            PushButtonData pbBelsadexSearch = new PushButtonData("BelsadexSearchCmd", "pTAG", Assembly.GetExecutingAssembly().Location, CatalogObj.GetType().FullName);
+            PushButtonData pbBelsadexSearch = new PushButtonData("BelsadexSearchCmd", "pTAG", Assembly.GetExecutingAssembly().Location, BelsadexAddinObj.GetType().FullName);
             PushButton btnBelsadexSearch = debugPanel.AddItem(pbBelsadexSearch) as PushButton;
             btnBelsadexSearch.ItemText = "pTAG";
             btnBelsadexSearch.ToolTip = "Sweets App Search Debug";

@@ -87,8 +87,9 @@ namespace RalmeNo
                 AlviRo.SweetTaggingItemSelectDialog(commandData, elem);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                message = ex.Message;
                 return Result.Failed;
 
             }

@@ -34,9 +34,9 @@ namespace RalmeNo
 
                 return Result.Succeeded;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                message = ex.Message;
                 return Result.Failed;
             }
         }

@@ -98,9 +98,14 @@ namespace RalmeNo
                 }
                 AlviRo.SweetTaggingItemSelectDialog(commandData, element);
             }
-            catch (Exception)
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
                 return Result.Cancelled;
+            }
+            catch (Exception ex)
+            {
+                message = ex.Message;
+                return Result.Failed;
             }
             return Result.Succeeded;
         }

@@ -91,8 +91,11 @@ namespace RalmeNo {
                 }
 
                 SweetMaterialSelectDialog(commandData, famInstance);
-            } catch (Exception ) {
+            } catch (Autodesk.Revit.Exceptions.OperationCanceledException) {
                 return Result.Cancelled;
+            } catch (Exception ex) {
+                msg = ex.Message;
+                return Result.Failed;
             }
             return Result.Succeeded;
         }

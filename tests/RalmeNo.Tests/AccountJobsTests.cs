@@ -194,6 +194,35 @@ namespace RalmeNo.Tests
         }
 
         [Fact]
+        public void AccountSettings_ProfilePagesStartValidCancelVisiblyAndKeepTheAnswers()
+        {
+            var personal = new PersonalInfoViewModel();
+            Assert.True(personal.FirmTypeList.ContainsKey(personal.FirmType));
+            Assert.True(personal.IndustryRoleList.ContainsKey(personal.IndustryRole));
+
+            var professional = new ProfessionalInfoViewModel(new AccountTO { CompanyType = "OTHERS", IndustryRole = "OTHER",
+                ProjectPreferences = new[] { "COMMERCIAL" }, LicenseCertifications = new string[0] });
+            professional.SaveState();
+            Assert.False(professional.IsDirty());
+            professional.FirmType = "FINANCE_INSURER";
+            professional.ProjectTypes.Commercial = false;
+            Assert.True(professional.IsDirty());
+            var changed = new System.Collections.Generic.List<string>();
+            professional.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+            professional.CancelChanges();
+
+            Assert.Equal("OTHERS", professional.FirmType);
+            Assert.True(professional.ProjectTypes.Commercial);
+            Assert.Contains("FirmType", changed);
+            Assert.Contains("ProjectTypes", changed);
+            var answers = new[] { new DemographicTO { DemographicType = "FIRM_REVENUE", Response = "Under 1 Mil" } };
+            var stored = new AccountTO { Demographics = answers };
+            professional.PopulateAccount(stored);
+            Assert.Same(answers, stored.Demographics);
+        }
+
+        [Fact]
         public void SignOut_EndsTheSessionOnTheServiceAndKeepsTheUserName()
         {
             Catalog.Reset();

@@ -123,7 +123,8 @@ namespace RalmeNo.Tests
             Assert.Equal("Material-As Paint-Paint", paint.MaterialCategory);
             Assert.Equal(42.0, paint.MaterialArea);
             SweetsMaterialData concrete = data.NonSweetProducts.Single(p => p.Name == "Walls - Generic - 8in").Materials.Single();
-            Assert.Equal(66.0, concrete.MaterialVolume);
+            Assert.Equal(99.0, concrete.MaterialVolume);
+            Assert.Equal("http://catalog.example/stone/c30", concrete.MaterialCustomProps.THESourceProductPage.AbsoluteUri);
             Assert.Equal("Lobby", data.Rooms.Single().Name);
         }
 
@@ -135,6 +136,8 @@ namespace RalmeNo.Tests
             Assert.Equal("EA", CategoryConfig.GetUnitOfMeasure("Doors", ""));
             Assert.Equal("EA", CategoryConfig.GetUnitOfMeasure("Unknown", ""));
             Assert.Equal("EA", CategoryConfig.GetUnitOfMeasure("Walls", "Curtain"));
+            Assert.Equal("SF", CategoryConfig.GetUnitOfMeasure("Property Lines", ""));
+            Assert.Equal("Area", CategoryConfig.GetQuantityParam("Property Lines", ""));
             Assert.Equal("Surface Area", CategoryConfig.GetQuantityParam("Topography", ""));
             Assert.Equal("", CategoryConfig.GetQuantityParam("Doors", ""));
         }

@@ -121,13 +121,16 @@ namespace RalmeNo.Tests
             Browser.Expect("http://catalog.example/SearchResults/Internal/steel%20doors/Content/CAD");
             Browser.Expect("https://www.google.com/search?q=fire%20door");
             Browser.Expect("http://example.com/page");
+            Browser.Expect("http://tags.catalog.example/library/results.php?search_type=2&keyword=steel%20doors");
 
             cad.ExecuteSearch("steel doors");
+            SweetsApp.ExternalSites.First(s => s is BelsadexAddinSearch).ExecuteSearch("steel doors");
             SweetsApp.ExternalSites.First(s => s is OpenUrl).ExecuteSearch("example.com/page");
             google.ExecuteSearch("fire door");
 
             Assert.True(Browser.Opened("http://catalog.example/SearchResults/Internal/steel%20doors/Content/CAD"));
             Assert.True(Browser.Opened("http://example.com/page"));
+            Assert.True(Browser.Opened("http://tags.catalog.example/library/results.php?search_type=2&keyword=steel%20doors"));
             Assert.True(Browser.Opened("https://www.google.com/search?q=fire%20door"));
             Assert.Equal("fire door", OpenExternalSite.SearchKeyword);
         }

@@ -83,12 +83,8 @@ namespace RalmeNo.BrowserHelper
             var imageUrl = propertyArray[4];
             var code = propertyArray[5];
 
-            // An empty image url keeps the url stored by an earlier click, so a later download can
-            // fetch the image of a previous product.
-            if (!string.IsNullOrEmpty(imageUrl))
-            {
-                _imageUrlForDownload = imageUrl;
-            }
+            // An empty image url clears the url of an earlier click, so no image is downloaded.
+            _imageUrlForDownload = imageUrl;
 
             // The browser window is closed before the pick prompt, so the user can select in the
             // model view.
@@ -123,6 +119,8 @@ namespace RalmeNo.BrowserHelper
                     }
                     catch (Autodesk.Revit.Exceptions.OperationCanceledException)
                     {
+                        // A rejected pick is not kept for a later click.
+                        _mSelFamInst = null;
                         return;
                     }
                 }
@@ -169,7 +167,7 @@ namespace RalmeNo.BrowserHelper
        
         public void sweets_enable(string product_url)
         {
-            UIApplication uiApp = _mCommandData.Application;
+            UIApplication uiApp = _mUiDoc.Application;
             UIDocument uiDoc = uiApp.ActiveUIDocument;
             var activeDoc = uiDoc.Document;
         }
@@ -707,6 +705,7 @@ namespace RalmeNo.BrowserHelper
             // Reloading with overwrite replaces the project's copy of the family. This is what
             // makes the edits visible on existing instances.
             familyDoc.LoadFamily(doc, new FamilyOption(true));
+            familyDoc.Close(false);
             if (_familyDocSavedSuccess)
             {
                 // The image file is named after the saved .rfa and placed in its folder.
@@ -1075,11 +1074,12 @@ namespace RalmeNo.BrowserHelper
             // instance.
             var wall = famInst as WallType;
             if (wall == null) { return; }
-            SetSweetsTagToWallSweepsMaterials(wall, url, imageurl, mName, pName, cost, code);
+            SetSweetsTagToWallSweepsMaterials(wall, url, imageurl, mName, pName, cost, code, deletePropFeilds);
         }
         private void SetSweetsTagToWallSweepsMaterials(
             Autodesk.Revit.DB.Wall wall,
-            string url, string imageurl, string mName, string pName, string cost, string code)
+            string url, string imageurl, string mName, string pName, string cost, string code,
+            bool deletePropFeilds = false)
         {
             if (wall == null) return;
             var doc = wall.Document;
@@ -1100,7 +1100,7 @@ namespace RalmeNo.BrowserHelper
             var selected = filteredMats.Where(mat => mat.Name == ViewModelObject.SelectedTaggingItem.Name);
             foreach (var m in selected)
             {
-                SetSweetsTagToMaterial(doc, url, imageurl, mName, pName, cost, code, (Material)m);
+                SetSweetsTagToMaterial(doc, url, imageurl, mName, pName, cost, code, (Material)m, deletePropFeilds);
             }
         }
         /// <summary>
@@ -1187,7 +1187,7 @@ namespace RalmeNo.BrowserHelper
         }
         private bool DownloadImageFileForElement(string fileFullPath)
         {
-            if (!string.IsNullOrEmpty(_familyType))
+            if (!string.IsNullOrEmpty(_familyType) && !string.IsNullOrEmpty(_imageUrlForDownload))
             {
                 try
                 {
@@ -1271,6 +1271,7 @@ namespace RalmeNo.BrowserHelper
         {
             Autodesk.Revit.DB.Transaction tr = new Autodesk.Revit.DB.Transaction(document, "AddCustomProps");
             tr.Start();
+            var SharedParamFile = document.Application.SharedParametersFilename;
             try
             {
 
@@ -1280,14 +1281,11 @@ namespace RalmeNo.BrowserHelper
                 var tmpCatSet = creApp.NewCategorySet();
                 tmpCatSet.Insert(cat);
 
-                var SharedParamFile = app.SharedParametersFilename;
-                // GetTempFileName creates an empty file. Adding ".txt" makes a second path, and
-                // that second path is the one used and deleted below.
-                var tempFile = Path.GetTempFileName() + ".txt";
+                // A temporary shared parameter file, created here and deleted below.
+                var tempFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
                 using (File.Create(tempFile)) { }
-                // Switches the application-wide shared parameter file. It is restored below only
-                // on success. If anything throws before the restore, the session keeps pointing at
-                // the temp file.
+                // Switches the application-wide shared parameter file. It is restored below, and
+                // in the catch if anything throws before that.
                 app.SharedParametersFilename = tempFile;
 
                 var productUrl =
@@ -1363,9 +1361,11 @@ namespace RalmeNo.BrowserHelper
 
                 tr.Commit();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                document.Application.SharedParametersFilename = SharedParamFile;
                 tr.RollBack();
+                TaskDialog.Show("Sweets App - Error in adding the Sweets parameters", ex.Message);
             }
         }
     }

@@ -115,10 +115,7 @@ namespace RalmeNo.BrowserHelper
             string img = formContents[4];
             string code = formContents[5];
 
-            if (!string.IsNullOrEmpty(img))
-            {
-                _imageUrlForDownload = img;
-            }
+            _imageUrlForDownload = img;
             
             if (_mDlg != null)
             {
@@ -146,7 +143,8 @@ namespace RalmeNo.BrowserHelper
                 }
                 catch (Autodesk.Revit.Exceptions.OperationCanceledException)
                 {
-                    // FOR ESCAPE button 
+                    // FOR ESCAPE button; a rejected pick is not kept for a later click
+                    _mSelFamInst = null;
                     return;
                 }
             }
@@ -177,7 +175,7 @@ namespace RalmeNo.BrowserHelper
             try
             {
                 string downloadsFolderPath = _projectFileFolder.CreateDefaultFamilyDocFolder("Downloads");
-                string modelName = urlToFile.Substring(urlToFile.LastIndexOf('/') + 1);
+                string modelName = urlToFile.Substring(urlToFile.LastIndexOfAny(new[] { '/', '\\' }) + 1);
                 string zipFilePath = Path.Combine(downloadsFolderPath, modelName);
                 System.Net.WebClient client = new System.Net.WebClient();
                 client.DownloadFile(urlToFile, zipFilePath);
@@ -338,7 +336,7 @@ namespace RalmeNo.BrowserHelper
         /// <param name="product_url">The product url selected in web view.</param>
         public void sweets_enable(string product_url)
         {
-            UIApplication uiApp = _mCommandData.Application;
+            UIApplication uiApp = _mUiDoc.Application;
             UIDocument uiDoc = uiApp.ActiveUIDocument;
             Document projectDoc = uiDoc.Document;
         }
@@ -1345,7 +1343,7 @@ namespace RalmeNo.BrowserHelper
 
         private bool DownloadImageFileForElement(string fileFullPath)
         {
-            if (!String.IsNullOrEmpty(_familyType))
+            if (!String.IsNullOrEmpty(_familyType) && !String.IsNullOrEmpty(_imageUrlForDownload))
             {
                 try
                 {
@@ -1407,6 +1405,7 @@ namespace RalmeNo.BrowserHelper
         {
             var tx = new Transaction(document, "AddCustomProps");
             tx.Start();
+            string origFn = document.Application.SharedParametersFilename;
             try
             {
                 var category = document.Settings.Categories.get_Item(bic);
@@ -1417,8 +1416,7 @@ namespace RalmeNo.BrowserHelper
                 CategorySet categorySet = docApp.NewCategorySet();
 
                 categorySet.Insert(category);
-                string origFn = app.SharedParametersFilename;
-                string tempFn = Path.GetTempFileName() + ".txt";
+                string tempFn = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
 
                 using (File.Create(tempFn)) { }
 
@@ -1463,9 +1461,12 @@ namespace RalmeNo.BrowserHelper
                 }
                 tx.Commit();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The user's shared parameter file is restored, and the user is told.
+                document.Application.SharedParametersFilename = origFn;
                 tx.RollBack();
+                TaskDialog.Show("Sweets App - Error in adding the Sweets parameters", ex.Message);
             }
         }
 

@@ -23,7 +23,7 @@ namespace RalmeNo.Commands
     public class BelsadexAddinSearch : OpenExternalSite
     {
         /// <summary>
-        /// Declared but never passed to the base; only the old search URL is used.
+        /// The keyword search URL passed to the base; {0} becomes the keyword.
         /// </summary>
         private const string _belsadexNewsearchURL = "http://tags.catalog.example/library/results.php?search_type=2&keyword={0}";
         private const string _belsadexOldSearchURL = "http://www.library.example/library/guide/revit/product-categories/{0}";
@@ -35,10 +35,10 @@ namespace RalmeNo.Commands
         private const string _name = "THESource";
 
         /// <summary>
-        /// Search uses the product-categories URL, whose {0} becomes a category path segment rather
-        /// than a keyword.
+        /// Search uses the keyword search URL, not the product-categories URL, whose {0} is a
+        /// category path segment.
         /// </summary>
-        public BelsadexAddinSearch() : base(_homeURL, _belsadexOldSearchURL, _name)
+        public BelsadexAddinSearch() : base(_homeURL, _belsadexNewsearchURL, _name)
         { }
     }
 }

@@ -66,8 +66,9 @@ namespace RalmeNo.Commands
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                message = ex.Message;
                 return Autodesk.Revit.UI.Result.Failed;
             }
             return Result.Succeeded;

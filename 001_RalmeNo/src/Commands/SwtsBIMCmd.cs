@@ -56,8 +56,9 @@ namespace RalmeNo.Commands
                    DisplayTagItBrowserWindow();
                 }
             }
-            catch (Exception) 
+            catch (Exception ex) 
             {
+                message = ex.Message;
                 return Autodesk.Revit.UI.Result.Failed;
             }
             return Autodesk.Revit.UI.Result.Succeeded;

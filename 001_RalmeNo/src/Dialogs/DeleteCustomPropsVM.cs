@@ -533,14 +533,8 @@ namespace RalmeNo.Dialogs
                         ICollection<ElementId> subCompIdsInner = fi.GetSubComponentIds();
                         if (subCompIdsInner.Any())
                         {
-                            foreach (var id1 in subCompIdsInner)
-                            {
-                                FamilyInstance fi1 = doc.GetElement(id1) as FamilyInstance;
-                                if (fi1 != null)
-                                {
-                                    CreateTypeDefsForSubElementsInFamInst(fi1);
-                                }
-                            }
+                            // lists the subcomponents of fi, and theirs in turn
+                            CreateTypeDefsForSubElementsInFamInst(fi);
                         }
                     }
                 }
@@ -1036,7 +1030,8 @@ namespace RalmeNo.Dialogs
                         // next.
                         if ((areaList == null || famTypeDef.ParentTypeDef != currFamilyTypeDef))
                         {
-                            areaList = CalculatePaintMaterialArea(famTypeDef.ParentTypeDef);
+                            // The paint row is passed, so the areas are measured on its parent.
+                            areaList = CalculatePaintMaterialArea(famTypeDef);
                         }
                         if (areaList != null && !string.IsNullOrEmpty(material.Name) && areaList.ContainsKey(material.Name))
                         {
@@ -1099,9 +1094,9 @@ namespace RalmeNo.Dialogs
                     element is Autodesk.Revit.DB.Ceiling || element is Autodesk.Revit.DB.CeilingType ||
                     element is Autodesk.Revit.DB.Floor || element is Autodesk.Revit.DB.FloorType)
             {
-                // The area is always taken from the current family type, because no entry is
-                // passed on here, even when the call came from the nested grid.
-                return CalcWallCeilingRoofArea();
+                // The area is taken from the given entry, or from the current family type when
+                // none is given.
+                return CalcWallCeilingRoofArea(curTypeDef);
             }
             else if (element is RailingType)
             {
@@ -1243,8 +1238,8 @@ namespace RalmeNo.Dialogs
             // A SortedList keeps the material names in ordinal string order; a material whose
             // total area is zero is left out.
             SortedList<string, string> resultList = new SortedList<string, string>();
-            // Uses the grandparent of the given entry when there is one, and otherwise falls back
-            // to the current family type.
+            // Uses the parent of the given entry when there is one, and otherwise falls back to
+            // the current family type.
             FamilyTypeDef typeDef = CurrentFamilyType;
             if (curTypeDef != null && curTypeDef.ParentTypeDef != null)
             {
@@ -1362,10 +1357,10 @@ namespace RalmeNo.Dialogs
         {
             Element taggingElem = null;
             // Looks up by suffix so a material row, whose tree name carries a "Material " or
-            // "Material-As Paint-" prefix, still matches its bare display name; the first entry
-            // whose name ends with the text wins, so two entries sharing a suffix resolve to
-            // whichever was added first.
-            FamilyTypeDef famTypeDef = typeDefs.FirstOrDefault(t => t.TypeName.EndsWith(name));
+            // "Material-As Paint-" prefix, still matches its bare display name; only entries of
+            // the row's kind are searched (material entries have a parent, others none), and the
+            // first entry whose name ends with the text wins.
+            FamilyTypeDef famTypeDef = typeDefs.FirstOrDefault(t => t.TypeName.EndsWith(name) && (t.ParentTypeDef != null) == SelectedTaggingItem.IsMaterial);
             
             //for materials, we look at the parent list for the parent name - and the child
             if (SelectedTaggingItem.IsMaterial && famTypeDef != null)

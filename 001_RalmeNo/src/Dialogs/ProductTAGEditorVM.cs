@@ -931,15 +931,9 @@ namespace RalmeNo.Dialogs
                         ICollection<ElementId> subCompSubComponentIds = subComponent.GetSubComponentIds();
                         if (subCompSubComponentIds.Any())
                         {
-                            foreach (ElementId id1 in subCompSubComponentIds)
-                            {
-                                FamilyInstance subComponent1 = doc.GetElement(id1) as FamilyInstance;
-                                if (subComponent1 != null)
-                                {
-                                    // Recursion covers nesting beyond two levels.
-                                    CreateTypeDefsForSubElementsInFamInst(subComponent1);
-                                }
-                            }
+                            // The sub-component's own sub-components are listed by the
+                            // recursion, which covers nesting beyond two levels.
+                            CreateTypeDefsForSubElementsInFamInst(subComponent);
                         }
                     }
                 }
@@ -1129,8 +1123,9 @@ namespace RalmeNo.Dialogs
                         CreateTypeDefsForWallChilds(wall);
                     }
 
+                    // Other walls have had their curtain grid processed above.
                     CurtainGrid curGrid = wall.CurtainGrid;
-                    if (curGrid != null)
+                    if (curGrid != null && wallType.Kind == WallKind.Stacked)
                     {
                         CreateTypeDefsForWallChilds(wall);
                     }
@@ -1607,7 +1602,8 @@ namespace RalmeNo.Dialogs
                         // type therefore share a single collector pass.
                         if (materialPaintAreasSrcList == null || (famTypeDef.ParentTypeDef != prevTypeDef))
                         {
-                            materialPaintAreasSrcList = CalculatePaintMaterialArea(famTypeDef.ParentTypeDef);
+                            // The paint row is passed, so the areas are measured on its parent.
+                            materialPaintAreasSrcList = CalculatePaintMaterialArea(famTypeDef);
                         }
                         if (materialPaintAreasSrcList != null && !string.IsNullOrEmpty(mat.Name) && materialPaintAreasSrcList.ContainsKey(mat.Name))
                         {
@@ -1682,7 +1678,7 @@ namespace RalmeNo.Dialogs
             if (element is Wall || element is WallType || element is RoofBase || element is RoofType
                 || element is Ceiling || element is CeilingType || element is Floor || element is FloorType)
             {
-                return CalcWallCeilingRoofArea();
+                return CalcWallCeilingRoofArea(curTypeDef);
             }
 
             if (element is RailingType)

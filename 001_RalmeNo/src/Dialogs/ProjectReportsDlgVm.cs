@@ -876,7 +876,7 @@ namespace RalmeNo.Dialogs
                                                         if (!String.IsNullOrEmpty(value) && (value != "Cost"))
                                                         {
                                                             var input = Regex.Replace(value, @"[^0-9\.]+", string.Empty);
-                                                            decimal output = decimal.Parse(input);
+                                                            decimal.TryParse(input, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal output);
                                                             string filePath = string.Empty;
 
                                                             if (item.IsCalculatedcost)
@@ -904,7 +904,7 @@ namespace RalmeNo.Dialogs
                                             {
                                                 string mbudgetString = Regex.Replace(ProjectBudget ?? string.Empty, @"[^0-9\.]+", string.Empty);
                                                 decimal mbudgetdecimalvalue;
-                                                decimal.TryParse(mbudgetString, out mbudgetdecimalvalue);
+                                                decimal.TryParse(mbudgetString, NumberStyles.Number, CultureInfo.InvariantCulture, out mbudgetdecimalvalue);
 
                                                 if (mbudgetdecimalvalue != 0)
                                                 {
@@ -964,14 +964,15 @@ namespace RalmeNo.Dialogs
 
                                 // Image
 
-                                System.Drawing.Bitmap myimage = new System.Drawing.Bitmap(CoverImage);
-
-                                ExcelPicture pic = null;
-                                if (myimage != null)
+                                using (System.Drawing.Bitmap myimage = new System.Drawing.Bitmap(CoverImage))
                                 {
-                                    pic = mExcelWorkSheet.Drawings.AddPicture("pic", myimage);
-                                    pic.SetPosition(1, 2, 3, 2);
-                                    pic.SetSize(100, 100);
+                                    ExcelPicture pic = null;
+                                    if (myimage != null)
+                                    {
+                                        pic = mExcelWorkSheet.Drawings.AddPicture("pic", myimage);
+                                        pic.SetPosition(1, 2, 3, 2);
+                                        pic.SetSize(100, 100);
+                                    }
                                 }
                             }
 
@@ -1001,7 +1002,7 @@ namespace RalmeNo.Dialogs
                                                     if (!String.IsNullOrEmpty(value) && (value != "Cost"))
                                                     {
                                                         var input = Regex.Replace(value, @"[^0-9\.]+", string.Empty);
-                                                        decimal output = decimal.Parse(input);
+                                                        decimal.TryParse(input, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal output);
 
                                                         CostofAllCategory += output;
                                                     }
@@ -1077,7 +1078,7 @@ namespace RalmeNo.Dialogs
                                                 if (headerName_data == "Cost" && !String.IsNullOrEmpty(bodydata) && (bodydata != "Cost"))
                                                 {
                                                     var input = Regex.Replace(bodydata, @"[^0-9\.]+", string.Empty);
-                                                    decimal output = decimal.Parse(input);
+                                                    decimal.TryParse(input, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal output);
 
                                                     string mFormatteddata = string.Empty;
 
@@ -1111,13 +1112,13 @@ namespace RalmeNo.Dialogs
 
                                                     ExcelRange imageCell = mExcelWorkSheet.Cells[Convert.ToInt32(iRowForDatatable1), iColumnForDatatable];
 
-                                                    var image = System.Drawing.Image.FromFile(filePath);
-                                                    var thm = image.GetThumbnailImage(40, 20, null, new IntPtr());
-
-                                                    System.Windows.Forms.Clipboard.SetDataObject(thm, true);
-
-
-                                                    mExcelWorkSheet.SetValue(Convert.ToInt32(iRowForDatatable1), iColumnForDatatable, thm);
+                                                    using (var image = System.Drawing.Image.FromFile(filePath))
+                                                    using (var thm = image.GetThumbnailImage(40, 20, null, new IntPtr()))
+                                                    {
+                                                        // The thumbnail is placed over its cell as a picture.
+                                                        ExcelPicture cellPic = mExcelWorkSheet.Drawings.AddPicture("Image_" + iRowForDatatable1 + "_" + iColumnForDatatable, thm);
+                                                        cellPic.SetPosition(Convert.ToInt32(iRowForDatatable1) - 1, 0, iColumnForDatatable - 1, 0);
+                                                    }
 
 
 
@@ -1138,7 +1139,7 @@ namespace RalmeNo.Dialogs
                                                     if (!String.IsNullOrEmpty(bodydata) && (bodydata != "Cost"))
                                                     {
                                                         var input = Regex.Replace(bodydata, @"[^0-9\.]+", string.Empty);
-                                                        decimal output = decimal.Parse(input);
+                                                        decimal.TryParse(input, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal output);
                                                         CostTotalVal = CostTotalVal + output;
                                                     }
                                                 }
@@ -1213,7 +1214,7 @@ namespace RalmeNo.Dialogs
                                                 string mbudgetString = Regex.Replace(ProjectBudget ?? string.Empty, @"[^0-9\.]+", string.Empty);
 
                                                 decimal mbudgetdecimalvalue;
-                                                decimal.TryParse(mbudgetString, out mbudgetdecimalvalue);
+                                                decimal.TryParse(mbudgetString, NumberStyles.Number, CultureInfo.InvariantCulture, out mbudgetdecimalvalue);
 
                                                 if (mbudgetdecimalvalue != 0)
                                                 {
@@ -1258,7 +1259,7 @@ namespace RalmeNo.Dialogs
                                                 string mbudgetString = Regex.Replace(ProjectBudget ?? string.Empty, @"[^0-9\.]+", string.Empty);
 
                                                 decimal mbudgetdecimalvalue;
-                                                decimal.TryParse(mbudgetString, out mbudgetdecimalvalue);
+                                                decimal.TryParse(mbudgetString, NumberStyles.Number, CultureInfo.InvariantCulture, out mbudgetdecimalvalue);
 
                                                 if (mbudgetdecimalvalue != 0)
                                                 {
@@ -1372,7 +1373,7 @@ namespace RalmeNo.Dialogs
 
                 catch (Exception exc)
                 {
-                    exc.Message.ToString();
+                    TaskDialog.Show("Sweets Project Reports", "The Excel report could not be saved: " + exc.Message);
                 }
             }
 
@@ -1510,7 +1511,7 @@ namespace RalmeNo.Dialogs
                                     if (!String.IsNullOrEmpty(value) && (value != "Cost"))
                                     {
                                         input = Regex.Replace(value, @"[^0-9\.]+", string.Empty);
-                                        decimal output = decimal.Parse(input);
+                                        decimal.TryParse(input, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal output);
                                         string filePath = string.Empty;
 
 
@@ -1551,7 +1552,7 @@ namespace RalmeNo.Dialogs
 
                             string mbudgetString = Regex.Replace(ProjectBudget ?? string.Empty, @"[^0-9\.]+", string.Empty);
                             decimal mbudgetdecimalvalue;
-                            decimal.TryParse(mbudgetString, out mbudgetdecimalvalue);
+                            decimal.TryParse(mbudgetString, NumberStyles.Number, CultureInfo.InvariantCulture, out mbudgetdecimalvalue);
 
                             if (mbudgetdecimalvalue != 0)
                             {
@@ -1751,7 +1752,7 @@ namespace RalmeNo.Dialogs
                                         if (!String.IsNullOrEmpty(value) && (value != "Cost"))
                                         {
                                             input = Regex.Replace(value, @"[^0-9\.]+", string.Empty);
-                                            decimal output = decimal.Parse(input);
+                                            decimal.TryParse(input, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal output);
                                             string filePath = string.Empty;
 
 
@@ -1781,7 +1782,7 @@ namespace RalmeNo.Dialogs
                                     string mbudgetString = Regex.Replace(ProjectBudget ?? string.Empty, @"[^0-9\.]+", string.Empty);
 
                                     decimal mbudgetdecimalvalue;
-                                    decimal.TryParse(mbudgetString, out mbudgetdecimalvalue);
+                                    decimal.TryParse(mbudgetString, NumberStyles.Number, CultureInfo.InvariantCulture, out mbudgetdecimalvalue);
 
                                     if (mbudgetdecimalvalue != 0)
                                     {
@@ -1850,7 +1851,7 @@ namespace RalmeNo.Dialogs
                                                 if (!String.IsNullOrEmpty(value) && (value != "Cost"))
                                                 {
                                                     input = Regex.Replace(value, @"[^0-9\.]+", string.Empty);
-                                                    decimal output = decimal.Parse(input);
+                                                    decimal.TryParse(input, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal output);
 
                                                     CostForAllCategories += output;
 
@@ -1917,7 +1918,7 @@ namespace RalmeNo.Dialogs
                                         string mbudgetString = Regex.Replace(ProjectBudget ?? string.Empty, @"[^0-9\.]+", string.Empty);
 
                                         decimal mbudgetdecimalvalue;
-                                        decimal.TryParse(mbudgetString, out mbudgetdecimalvalue);
+                                        decimal.TryParse(mbudgetString, NumberStyles.Number, CultureInfo.InvariantCulture, out mbudgetdecimalvalue);
 
                                         if (mbudgetdecimalvalue != 0)
                                         {

@@ -102,7 +102,8 @@ namespace RalmeNo.Dialogs
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            _orgSite.SearchBar.Close();
+            if (_orgSite != null)
+                _orgSite.SearchBar.Close();
         }
     }
 }

@@ -57,7 +57,7 @@ namespace RalmeNo.Export
                 new RevitCategory
                 {
                     AssemblyCode = "",
-                    CategoryName = "AirTerminals",
+                    CategoryName = "Air Terminals",
                     GuidelinesURL = "",
                     NotesURL = "",
                     QuantityParameter = "",
@@ -310,7 +310,7 @@ namespace RalmeNo.Export
                  new RevitCategory
                 {
                     AssemblyCode = "",
-                    CategoryName = "PropertyLines",
+                    CategoryName = "Property Lines",
                     GuidelinesURL = "",
                     NotesURL = "",
                     QuantityParameter = "Area",

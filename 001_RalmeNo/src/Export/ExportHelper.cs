@@ -267,22 +267,24 @@ namespace RalmeNo.Export
 
                         product.Specs.Quantity.Value += val;
 
-                        var matElemIds = AlviRo.GetMaterialsAsPaintIds(element);
+                        // The element's materials, then its paint materials, each with whether it is paint.
+                        var matElemIds = AlviRo.GetMaterialIds(element).Select(id => new KeyValuePair<ElementId, bool>(id, false))
+                            .Concat(AlviRo.GetMaterialsAsPaintIds(element).Select(id => new KeyValuePair<ElementId, bool>(id, true)));
                         var materialList = new List<SweetsMaterialData>();
 
-                        foreach (ElementId id in matElemIds)
+                        foreach (var matElemId in matElemIds)
                         {
-                            if (doc.GetElement(id) is Material mat)
+                            if (doc.GetElement(matElemId.Key) is Material mat)
                                 {
                                     var materialVol = element.GetMaterialVolume(mat.Id);
-                                    // Paint area is taken per instance and added to any matching
-                                    // material already on the product, matched by material name.
-                                    var materialArea = element.GetMaterialArea(mat.Id, true);
+                                    // Area is taken per instance and added to the matching material
+                                    // already on the product, matched by material name and paint use.
+                                    var materialArea = element.GetMaterialArea(mat.Id, matElemId.Value);
 
-                                    var appMat = product.Materials.FirstOrDefault(m => m.MaterialName.Equals(mat.Name));
+                                    var appMat = product.Materials.FirstOrDefault(m => m.MaterialName.Equals(mat.Name) && m.IsPaintMaterials == matElemId.Value);
                                     if (appMat == null)
                                     {
-                                        var sweetsMat = new SweetsMaterialData(mat, true)
+                                        var sweetsMat = new SweetsMaterialData(mat, matElemId.Value)
                                         {
                                             MaterialVolume = materialVol,
                                             MaterialArea = materialArea
@@ -338,20 +340,21 @@ namespace RalmeNo.Export
 
                         product.Specs.Quantity.Value += val;
 
-                        var matElemIds = AlviRo.GetMaterialsAsPaintIds(element);
+                        var matElemIds = AlviRo.GetMaterialIds(element).Select(id => new KeyValuePair<ElementId, bool>(id, false))
+                            .Concat(AlviRo.GetMaterialsAsPaintIds(element).Select(id => new KeyValuePair<ElementId, bool>(id, true)));
                         var materialList = new List<SweetsMaterialData>();
 
-                        foreach (ElementId id in matElemIds)
+                        foreach (var matElemId in matElemIds)
                         {
-                            if (doc.GetElement(id) is Material mat)
+                            if (doc.GetElement(matElemId.Key) is Material mat)
                             {
                                 var materialVol = element.GetMaterialVolume(mat.Id);
-                                var materialArea = element.GetMaterialArea(mat.Id, true);
+                                var materialArea = element.GetMaterialArea(mat.Id, matElemId.Value);
 
-                                var appMat = product.Materials.FirstOrDefault(m => m.MaterialName.Equals(mat.Name));
+                                var appMat = product.Materials.FirstOrDefault(m => m.MaterialName.Equals(mat.Name) && m.IsPaintMaterials == matElemId.Value);
                                 if (appMat == null)
                                 {
-                                    var sweetsMat = new SweetsMaterialData(mat, true)
+                                    var sweetsMat = new SweetsMaterialData(mat, matElemId.Value)
                                     {
                                         MaterialVolume = materialVol,
                                         MaterialArea = materialArea

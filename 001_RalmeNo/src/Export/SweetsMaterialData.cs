@@ -111,9 +111,9 @@ namespace RalmeNo.Export
                     var productPageValue = param.AsString();
                     if (!string.IsNullOrEmpty(productPageValue))
                     {
-                        // new Uri throws on a relative or badly formed value, and that exception
-                        // stops the whole export of this material.
-                        MaterialCustomProps.THESourceProductPage = new Uri(productPageValue);
+                        // A value typed without a scheme, such as "www.example.com/brick", is taken
+                        // as an http address.
+                        MaterialCustomProps.THESourceProductPage = new UriBuilder(productPageValue).Uri;
                     }
                 }
 
@@ -123,7 +123,7 @@ namespace RalmeNo.Export
                     var productImageValue = param.AsString();
                     if (!string.IsNullOrEmpty(productImageValue))
                     {
-                        MaterialCustomProps.THESourceProductImage = new Uri(productImageValue);
+                        MaterialCustomProps.THESourceProductImage = new UriBuilder(productImageValue).Uri;
                     }
                 }
                 

@@ -126,9 +126,9 @@ namespace RalmeNo.Implementation
                     bodySection = v.GetTableData().GetSectionData(SectionType.Body);
                     foreach (CategoryNameList categoryNameListValue in CategoryNameList)
                     {
-                        // Matches by substring, so a category whose name is contained in another's
-                        // can pick up the wrong schedule.
-                        if (categoryNameListValue.IsSelectedName && v.Name.Contains(categoryNameListValue.Name))
+                        // Matches the whole name CreateSchedules gives, so a category whose name is
+                        // contained in another's does not pick up that schedule.
+                        if (categoryNameListValue.IsSelectedName && v.Name == string.Format("Reports_" + categoryNameListValue.Name + " Schedule"))
                         {
                             categoryNameListValue.ScheduleList = v;
                             break;
@@ -184,7 +184,7 @@ namespace RalmeNo.Implementation
 
         /// <summary>
         /// Creates all schedules in one transaction. Any failure outside the per-category try rolls
-        /// back every schedule, yet the returned list still holds those views.
+        /// back every schedule, and the returned list is then empty.
         /// </summary>
         private ICollection<ViewSchedule> CreateSchedules(UIDocument uiDocument, IEnumerable<BuiltInCategory> builtInCategories, SortedDictionary<string, BuiltInCategory> dictCatBuiltInCat)
         {
@@ -208,9 +208,9 @@ namespace RalmeNo.Implementation
                         ElementId elem = ElementId.InvalidElementId;
                         // Area schedules need an area scheme id. Every other category passes
                         // InvalidElementId.
-                        if (kvp.Value == BuiltInCategory.OST_AreaSchemes)
+                        if (kvp.Value == BuiltInCategory.OST_Areas)
                         {                            
-                            elem = collector.FirstElementId();                          
+                            elem = new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_AreaSchemes).FirstElementId();
                             if (elem == null || elem == ElementId.InvalidElementId)
                             {
                                 continue;
@@ -262,7 +262,7 @@ namespace RalmeNo.Implementation
                         }
                         catch (Exception e)
                         {
-                            string msg = e.Message;
+                            TaskDialog.Show("Create Schedule", e.Message);
                         }
                     }
 
@@ -271,6 +271,7 @@ namespace RalmeNo.Implementation
                 catch (Exception)
                 {
                     tx.RollBack();
+                    result.Clear();
                 }
             }
             return result;

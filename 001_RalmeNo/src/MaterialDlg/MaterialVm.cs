@@ -545,9 +545,13 @@ namespace RalmeNo.MaterialDlg
             if (wall == null) return;
 
             var cg = wall.CurtainGrid;
-            // Curtain walls produce no rows here. Their mullion and panel helpers are not called
-            // from ParseSelectedElement.
-            if (cg != null) return;
+            // Curtain walls list the materials of their mullions and panels instead.
+            if (cg != null)
+            {
+                AddCurtainMullions(wall);
+                AddCurtainPanels(wall);
+                return;
+            }
 
             var doc = wall.Document;
             var materialIdList = wall.GetMaterialIds(false);

@@ -1145,9 +1145,8 @@ namespace RalmeNo.Utilities
             //Get existing shared parameter name from the app
             string strOriginalSharedParamFile = app.SharedParametersFilename;
             //Create a temporary shared parameter file
-            string strTempSharedParamFile = Path.GetTempFileName() + ".txt";
-            // Path.GetTempFileName already creates a zero-length file. The ".txt" name is a second
-            // file, and it must exist before it is assigned as the shared parameter file, so it is
+            string strTempSharedParamFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            // The file must exist before it is assigned as the shared parameter file, so it is
             // created and closed at once.
             using (File.Create(strTempSharedParamFile))
             {
@@ -1387,7 +1386,8 @@ namespace RalmeNo.Utilities
 
             trans.Commit();
 
-            return viewSchedules;
+            // The loops above add a schedule once per field and category; each is returned once.
+            return viewSchedules.Distinct().ToList();
             
         }
             
@@ -1441,7 +1441,7 @@ namespace RalmeNo.Utilities
             Process curProcess = Process.GetCurrentProcess();
 
             //Construct the sweet search Url for the current family.
-            Uri siteUri = new Uri(string.Format(Url, famInst.Category.Name));
+            Uri siteUri = new Uri(string.Format(Url, knownCatName));
 
             double maxHeight = SystemParameters.VirtualScreenHeight;
             //Revit allows maximum of 1000 for dialog height
@@ -1492,7 +1492,7 @@ namespace RalmeNo.Utilities
         #endregion
 
      
-        internal static List<Document> GetLinkedDocuments(Document doc)
+        internal static List<Document> GetLinkedDocuments(Document doc, List<Document> docs = null)
         {
             FilteredElementCollector filtColl = new FilteredElementCollector(doc);
 
@@ -1500,7 +1500,11 @@ namespace RalmeNo.Utilities
                filtColl.OfCategory(BuiltInCategory.OST_RvtLinks).OfClass(typeof(RevitLinkType)).ToElements() as IList<Element>;
 
 
-            List<Document> docs = new List<Document>();
+            // One list is shared down the recursion, so a model that several links nest, or a
+            // cycle of links, is gathered once. It starts with the host, which is left out.
+            bool isHost = docs == null;
+            if (isHost)
+                docs = new List<Document> { doc };
 
             foreach (Element e in linkList)
             {
@@ -1512,20 +1516,18 @@ namespace RalmeNo.Utilities
                 // has no open document and is skipped.
                 foreach (Document d in doc.Application.Documents)
                 {
-                    // The Contains check means each document is added only once by this loop. The
-                    // recursion then gathers that document's own links.
+                    // The Contains check means each document is added only once. The recursion then
+                    // gathers that document's own links into the same list.
                     if (d.Title.Equals(rlt.Name) && !docs.Contains(d))
                     {
                         docs.Add(d);
-                        List<Document> linkedDocs = GetLinkedDocuments(d);
-                        if (linkedDocs.Count > 0)
-                        {
-                            docs.AddRange(linkedDocs);
-                        }
+                        GetLinkedDocuments(d, docs);
                     }
                 }
             }
 
+            if (isHost)
+                docs.Remove(doc);
             return docs;
         }
 
@@ -1594,6 +1596,7 @@ namespace RalmeNo.Utilities
                     if (string.IsNullOrEmpty(folderPath))
                     {
                         TaskDialog.Show("No write access", "You do not have write access to the project file folder.");
+                        familyDoc.Close(false);
                         return;
                     }
                     targetPath = Path.Combine(folderPath, familyDoc.Title);
@@ -1652,7 +1655,7 @@ namespace RalmeNo.Utilities
 
                     //reload
                     familyDoc.LoadFamily(currentDoc, new RalmeNo.BrowserHelper.FamilyOption(true));
-
+                    familyDoc.Close(false);
                 }
             }
             catch (Exception ex)
@@ -1771,6 +1774,7 @@ namespace RalmeNo.Utilities
                 string msgText = string.Format("Family Type, {0} already exists. Please specify different type name.", familyTypeName);
                 TaskDialog.Show("Family Type exists", msgText);
             }
+            familyDoc.Close(false);
         }
         #endregion
         #region query Families

@@ -278,6 +278,7 @@ namespace MelnoRo.DataAccess
 				if (response != null)
 				{
 					((T) returnVal).StatusCode = response.StatusCode;
+					response.Close();
 				}
 				((T) returnVal).Successful = false;
 			}

@@ -94,9 +94,9 @@ namespace MelnoRo.DataAccess
 			if (string.IsNullOrEmpty(value))
 				return value;
 
-			// Backslashes are doubled before quotes are escaped, because the other order would
-			// double the backslash just added. For example a"b becomes a\"b, and a\b becomes a\\b.
-			return value.Replace("\\", "\\\\").Replace("\"", "\\\"");
+			// Quotes, backslashes and control characters are escaped. For example a"b becomes
+			// a\"b, a\b becomes a\\b, and a tab becomes \t.
+			return System.Web.HttpUtility.JavaScriptStringEncode(value);
 		}
 
 	}

@@ -31,13 +31,13 @@ namespace MelnoRo.Persistence
                 {
                     writer.WriteLine(String.Format("{0},{1}", key, value));
                 }
+                return true;
             }
             catch (Exception)
             {
                 // ignore...not a big deal to lose logging here
             }
-            // Returns false on success and on failure alike, so callers cannot tell whether the
-            // line was written.
+            // Reached only when the line could not be written.
             return false;
         }
 

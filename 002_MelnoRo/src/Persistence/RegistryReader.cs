@@ -23,14 +23,17 @@ namespace MelnoRo.Persistence
         #region IPersistenceReader Members
         public string GetValue(string key)
         {
-            RegistryKey sweetsKeyBase = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, RegistryView.Default);
+            // The keys are closed when the value has been read.
+            using (RegistryKey sweetsKeyBase = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, RegistryView.Default))
             // The key is opened read-only.
-            RegistryKey subKey = sweetsKeyBase.OpenSubKey(_subKeyPath, false);
-            object val = (subKey == null) ? null : subKey.GetValue(key);
-            string value = (val == null) ? String.Empty : val.ToString();
-            // The literal text "null" stored as a value is also treated as empty.
-            if (value == "null") value = String.Empty;
-            return value;
+            using (RegistryKey subKey = sweetsKeyBase.OpenSubKey(_subKeyPath, false))
+            {
+                object val = (subKey == null) ? null : subKey.GetValue(key);
+                string value = (val == null) ? String.Empty : val.ToString();
+                // The literal text "null" stored as a value is also treated as empty.
+                if (value == "null") value = String.Empty;
+                return value;
+            }
         }
         #endregion
 

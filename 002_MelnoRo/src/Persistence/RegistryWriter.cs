@@ -26,20 +26,26 @@ namespace MelnoRo.Persistence
         {
             try
             {
-                RegistryKey sweetsKeyBase = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, RegistryView.Default);
-                // The key is opened writable. It returns null when the subkey does not exist yet,
-                // which the next branch handles.
-                RegistryKey subKey = sweetsKeyBase.OpenSubKey(_subKeyPath, true);
-                if (subKey == null)
+                // The keys are closed, and so written, when the value has been set.
+                using (RegistryKey sweetsKeyBase = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, RegistryView.Default))
                 {
-                    subKey = sweetsKeyBase.CreateSubKey(_subKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryOptions.None);
-                }
-                if (subKey != null)
-                {
-                    // A null value is stored as an empty string, because the registry cannot hold
-                    // a null value.
-                    subKey.SetValue(key, value ?? String.Empty);
-                    return true;
+                    // The key is opened writable. It returns null when the subkey does not exist
+                    // yet, which the next branch handles.
+                    RegistryKey subKey = sweetsKeyBase.OpenSubKey(_subKeyPath, true);
+                    if (subKey == null)
+                    {
+                        subKey = sweetsKeyBase.CreateSubKey(_subKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryOptions.None);
+                    }
+                    if (subKey != null)
+                    {
+                        using (subKey)
+                        {
+                            // A null value is stored as an empty string, because the registry
+                            // cannot hold a null value.
+                            subKey.SetValue(key, value ?? String.Empty);
+                            return true;
+                        }
+                    }
                 }
             }
             catch (Exception)

@@ -29,9 +29,11 @@ namespace MelnoRo.SessionManagement
 
         public Boolean ValidateSession(String sessionID)
         {
-            // An empty identifier fails straight away with no network call and nothing persisted.
+            // An empty identifier fails straight away with no network call and nothing persisted;
+            // the saved user name is kept for the next login, as on the failure path below.
             if (String.IsNullOrEmpty(sessionID))
             {
+                _currentSession.UserName = GetPersistedUserName();
                 return false;
             }
 

@@ -25,6 +25,11 @@ namespace RalmeNo.Summary.ViewModel
             // Each page has to be fetched in turn, because the wrapped paginator produces pages on
             // request.
             DocumentPage page = mFlowDocumentpaginator.GetPage(pageNumber);
+            // The footer shows the total, so the whole document is paginated before it is read.
+            if (!mFlowDocumentpaginator.IsPageCountValid)
+            {
+                mFlowDocumentpaginator.ComputePageCount();
+            }
             ContainerVisual page_with_footer = new ContainerVisual();
             page_with_footer.Children.Add(page.Visual);
 

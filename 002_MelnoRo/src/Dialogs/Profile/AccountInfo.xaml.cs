@@ -19,10 +19,14 @@ namespace MelnoRo.Dialogs.Profile
 
         void AccountInfo_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // DataContext must be an AccountInfoViewModel, because any other value, including
-            // null, throws on the next line. Each change subscribes the handler on the new view
-            // model.
+            // Each change moves the handler from the old view model to the new one; any other
+            // value, including null, leaves it unsubscribed.
+            var oldVm = e.OldValue as AccountInfoViewModel;
+            if (oldVm != null)
+                oldVm.PropertyChanged -= vm_PropertyChanged;
             var vm =this.DataContext as AccountInfoViewModel;
+            if (vm == null)
+                return;
             vm.PropertyChanged += new PropertyChangedEventHandler(vm_PropertyChanged);
             _originalSecretAnswer = vm.SecretQuestionAnswer;
         }

@@ -71,8 +71,8 @@ namespace MelnoRo.Dialogs.Profile
 			initializeFirmTypeList();
 
             Country = "USA";
-			FirmType = "TYPE1";
-			IndustryRole = "ROLE1";
+			FirmType = "ARCHITECT_DESIGN_FIRM";
+			IndustryRole = "ARCHITECTURE_DESIGN";
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace MelnoRo.Dialogs.Profile
         /// possible per SaveState. SaveState must have been called first; otherwise _memento is
         /// null and the first access throws a NullReferenceException. FirmType, IndustryRole and
         /// the error strings are not restored. The fields are written directly, so bound controls
-        /// receive no change notification from this method.
+        /// receive no change notification from this method, but for the state list.
         /// </summary>
         public void CancelChanges()
         {
@@ -129,6 +129,8 @@ namespace MelnoRo.Dialogs.Profile
             this._Phone = _memento._Phone;
             this._PhoneExt = _memento._PhoneExt;
             this._Fax = _memento._Fax;
+            // The state list goes back with the country, through its property.
+            this.StateList = _memento._stateList;
 
             // Clearing the snapshot makes IsDirty return false until the next SaveState.
             _memento = null;

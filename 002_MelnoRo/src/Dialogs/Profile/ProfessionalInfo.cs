@@ -68,14 +68,14 @@ namespace MelnoRo.Dialogs.Profile
 
         public void CancelChanges()
         {
-            this._FirmType = _memento._FirmType;
-            this._IndustryRole = _memento._IndustryRole;
+            this.FirmType = _memento._FirmType;
+            this.IndustryRole = _memento._IndustryRole;
 
             // Takes the snapshot's own ProjectTypes and Licences objects, so after a cancel the
-            // live model holds them rather than copies. The fields are set directly, so no
-            // property change is raised and bound views may keep showing the edited values.
-            this._ProjectTypes = _memento._ProjectTypes;
-            this._Licences = _memento._Licences;
+            // live model holds them rather than copies. The properties raise their change, so
+            // bound views show the restored values.
+            this.ProjectTypes = _memento._ProjectTypes;
+            this.Licences = _memento._Licences;
 
             // Clearing the snapshot makes IsDirty report false and a second CancelChanges throw
             // until SaveState is called again.
@@ -121,9 +121,14 @@ namespace MelnoRo.Dialogs.Profile
                 return false;
             }
 
-            // ProjectTypes and Licences are compared by reference. After SaveState they are always
-            // different objects, so this returns true even when no checkbox changed.
-            return _FirmType != _memento._FirmType || _IndustryRole != _memento._IndustryRole || _ProjectTypes!=_memento._ProjectTypes || _Licences!=_memento._Licences;
+            // ProjectTypes and Licences are compared by their check boxes, since SaveState copies
+            // them into other objects.
+            return _FirmType != _memento._FirmType || _IndustryRole != _memento._IndustryRole
+                || _ProjectTypes.Commercial != _memento._ProjectTypes.Commercial || _ProjectTypes.Industrial != _memento._ProjectTypes.Industrial
+                || _ProjectTypes.Institutional != _memento._ProjectTypes.Institutional || _ProjectTypes.MFHR != _memento._ProjectTypes.MFHR
+                || _ProjectTypes.MFLR != _memento._ProjectTypes.MFLR || _ProjectTypes.SingleFamily != _memento._ProjectTypes.SingleFamily
+                || _Licences.Architect != _memento._Licences.Architect || _Licences.Engineer != _memento._Licences.Engineer
+                || _Licences.Operator != _memento._Licences.Operator || _Licences.Tradesman != _memento._Licences.Tradesman;
         }
         #endregion
            
@@ -371,8 +376,8 @@ namespace MelnoRo.Dialogs.Profile
             result.LicenseCertifications = licenses.ToArray();
 
 
-            // These demographic answers are fixed and do not depend on anything the user entered.
-            result.Demographics = new List<DemographicTO>()
+            // An account without demographic answers gets these fixed ones; its own answers stay.
+            result.Demographics = result.Demographics ?? new List<DemographicTO>()
             {
                 new DemographicTO{ DemographicType= "FIRM_REVENUE", Response="5 Mil - 15 Mil"},
                 new DemographicTO{ DemographicType="AVERAGE_PROJECT_SIZE",Response="1 Mil - 10 Mil"},

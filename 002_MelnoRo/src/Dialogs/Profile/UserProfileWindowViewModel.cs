@@ -636,12 +636,16 @@ namespace MelnoRo.Dialogs.Profile
                 AccountTO account = mgr.GetAccount();
                 _accountVM = _profileVM.GetAccountViewModel();
                 // A fresh copy of the account is fetched from the service and overlaid with the
-                // edits, so fields the dialog does not show keep their stored values.
-                _accountVM.PopulateAccount(account);
-                // The result is used without a null check before Successful is read.
-                AccountTO updatedAccount = mgr.SaveAccount(account);
+                // edits, so fields the dialog does not show keep their stored values. Without it
+                // nothing is saved and the error below is shown.
+                AccountTO updatedAccount = null;
+                if (account != null && account.Successful)
+                {
+                    _accountVM.PopulateAccount(account);
+                    updatedAccount = mgr.SaveAccount(account);
+                }
 
-                if (!updatedAccount.Successful)
+                if (updatedAccount == null || !updatedAccount.Successful)
                 {
                     Title = "Error Saving Profile information";
                     SubTitle = String.Empty;
