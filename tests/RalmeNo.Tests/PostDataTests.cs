@@ -7,6 +7,7 @@ using MelnoRo.DataAccess;
 using MelnoRo.DataAccess.DataTransferObjects;
 using Newtonsoft.Json.Linq;
 using RalmeNo.Export;
+using RalmeNo.Utilities;
 using RevitHost;
 using Xunit;
 
@@ -126,6 +127,11 @@ namespace RalmeNo.Tests
             Assert.Equal(99.0, concrete.MaterialVolume);
             Assert.Equal("http://catalog.example/stone/c30", concrete.MaterialCustomProps.THESourceProductPage.AbsoluteUri);
             Assert.Equal("Lobby", data.Rooms.Single().Name);
+
+            // A model that two links nest is gathered once.
+            List<Document> linked = AlviRo.GetLinkedDocuments(host.Open(Revit.Model("campus.json")));
+            Assert.Equal(new[] { "Furniture.rvt", "Wing.rvt" }, linked.Select(d => d.Title).Distinct());
+            Assert.Equal(linked.Count, linked.Distinct().Count());
         }
 
         [Fact]

@@ -785,6 +785,7 @@ namespace RalmeNo.BrowserHelper
                     familyDoc.SaveAs(_familyDocFullPath, saveOptions);
 
                     familyDoc.LoadFamily(doc, new FamilyOption(true));
+                    familyDoc.Close(false);
                 }
             }
             catch (Exception ex)
@@ -857,6 +858,7 @@ namespace RalmeNo.BrowserHelper
                     familyDoc.SaveAs(_familyDocFullPath, saveOptions);
 
                     familyDoc.LoadFamily(doc, new FamilyOption(true));
+                    familyDoc.Close(false);
                 }
             }
             catch (Exception ex)

@@ -861,6 +861,7 @@ namespace RalmeNo.BrowserHelper
 
                 _familyDocSavedSuccess = SaveFamilyDocument(familyDoc, famSymbol.Category.Name, false);
                 familyDoc.LoadFamily(doc, new FamilyOption(true));
+                familyDoc.Close(false);
                 if (_familyDocSavedSuccess)
                 {
                     if (downloadImage && DownloadImageFileForElement(_familyDocFullPath))
@@ -932,6 +933,7 @@ namespace RalmeNo.BrowserHelper
                     var saveOption = new SaveAsOptions() { OverwriteExistingFile = true };
                     familyDoc.SaveAs(_familyDocFullPath, saveOption);
                     familyDoc.LoadFamily(projectDoc, new FamilyOption(true));
+                    familyDoc.Close(false);
                 }
             }
             catch (Exception ex)
@@ -996,6 +998,7 @@ namespace RalmeNo.BrowserHelper
                     var saveOption = new SaveAsOptions() { OverwriteExistingFile = true };
                     familyDoc.SaveAs(_familyDocFullPath, saveOption);
                     familyDoc.LoadFamily(projectDoc, new FamilyOption(true));
+                    familyDoc.Close(false);
                 }
             }
             catch (Exception ex)
