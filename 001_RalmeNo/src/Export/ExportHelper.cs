@@ -165,6 +165,15 @@ namespace RalmeNo.Export
             return projectService.SendProjectRequest(projectTo, SessionProvider.GetCurrentSession().SessionID);
         }
 
+        /// <summary>
+        /// The element's materials, then its paint materials, each with whether it is paint.
+        /// </summary>
+        private static IEnumerable<KeyValuePair<ElementId, bool>> GetMaterialIdsWithPaintUse(Element element)
+        {
+            return AlviRo.GetMaterialIds(element).Select(id => new KeyValuePair<ElementId, bool>(id, false))
+                .Concat(AlviRo.GetMaterialsAsPaintIds(element).Select(id => new KeyValuePair<ElementId, bool>(id, true)));
+        }
+
         private static void ParseRoomElement(Element element, ref List<SweetsRoom> rooms)
         {
             Room room = element as Room;
@@ -267,9 +276,7 @@ namespace RalmeNo.Export
 
                         product.Specs.Quantity.Value += val;
 
-                        // The element's materials, then its paint materials, each with whether it is paint.
-                        var matElemIds = AlviRo.GetMaterialIds(element).Select(id => new KeyValuePair<ElementId, bool>(id, false))
-                            .Concat(AlviRo.GetMaterialsAsPaintIds(element).Select(id => new KeyValuePair<ElementId, bool>(id, true)));
+                        var matElemIds = GetMaterialIdsWithPaintUse(element);
                         var materialList = new List<SweetsMaterialData>();
 
                         foreach (var matElemId in matElemIds)
@@ -340,8 +347,7 @@ namespace RalmeNo.Export
 
                         product.Specs.Quantity.Value += val;
 
-                        var matElemIds = AlviRo.GetMaterialIds(element).Select(id => new KeyValuePair<ElementId, bool>(id, false))
-                            .Concat(AlviRo.GetMaterialsAsPaintIds(element).Select(id => new KeyValuePair<ElementId, bool>(id, true)));
+                        var matElemIds = GetMaterialIdsWithPaintUse(element);
                         var materialList = new List<SweetsMaterialData>();
 
                         foreach (var matElemId in matElemIds)

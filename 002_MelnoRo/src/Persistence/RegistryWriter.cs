@@ -29,16 +29,12 @@ namespace MelnoRo.Persistence
                 // The keys are closed, and so written, when the value has been set.
                 using (RegistryKey sweetsKeyBase = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, RegistryView.Default))
                 {
-                    // The key is opened writable. It returns null when the subkey does not exist
-                    // yet, which the next branch handles.
-                    RegistryKey subKey = sweetsKeyBase.OpenSubKey(_subKeyPath, true);
-                    if (subKey == null)
+                    // The key is opened writable. It is null when the subkey does not exist yet, and
+                    // is then created.
+                    using (RegistryKey subKey = sweetsKeyBase.OpenSubKey(_subKeyPath, true)
+                        ?? sweetsKeyBase.CreateSubKey(_subKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryOptions.None))
                     {
-                        subKey = sweetsKeyBase.CreateSubKey(_subKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryOptions.None);
-                    }
-                    if (subKey != null)
-                    {
-                        using (subKey)
+                        if (subKey != null)
                         {
                             // A null value is stored as an empty string, because the registry
                             // cannot hold a null value.

@@ -121,14 +121,10 @@ namespace MelnoRo.Dialogs.Profile
                 return false;
             }
 
-            // ProjectTypes and Licences are compared by their check boxes, since SaveState copies
-            // them into other objects.
+            // SaveState copies ProjectTypes and Licences into other objects, so they are compared
+            // by their summaries, which name each checked box.
             return _FirmType != _memento._FirmType || _IndustryRole != _memento._IndustryRole
-                || _ProjectTypes.Commercial != _memento._ProjectTypes.Commercial || _ProjectTypes.Industrial != _memento._ProjectTypes.Industrial
-                || _ProjectTypes.Institutional != _memento._ProjectTypes.Institutional || _ProjectTypes.MFHR != _memento._ProjectTypes.MFHR
-                || _ProjectTypes.MFLR != _memento._ProjectTypes.MFLR || _ProjectTypes.SingleFamily != _memento._ProjectTypes.SingleFamily
-                || _Licences.Architect != _memento._Licences.Architect || _Licences.Engineer != _memento._Licences.Engineer
-                || _Licences.Operator != _memento._Licences.Operator || _Licences.Tradesman != _memento._Licences.Tradesman;
+                || _ProjectTypes.ToString() != _memento._ProjectTypes.ToString() || _Licences.ToString() != _memento._Licences.ToString();
         }
         #endregion
            
