@@ -80,10 +80,11 @@ namespace RalmeNo
                 // Loading these libraries up front puts them in the load-from context before any
                 // command needs them. UnsafeLoadFrom also skips the check that blocks files marked
                 // as downloaded from the internet.
-                var serializerDll = Assembly.UnsafeLoadFrom(itextDllLoc);
-                var pdfSharpDll = Assembly.UnsafeLoadFrom(pdfSharpDllLoc);
-                var pdfSharpXpsDll = Assembly.UnsafeLoadFrom(pdfSharpXpsDllLoc);
-                var xSerializerDll = Assembly.UnsafeLoadFrom(serializerDllLoc);
+                Assembly.UnsafeLoadFrom(itextDllLoc);
+                Assembly.UnsafeLoadFrom(pdfSharpDllLoc);
+                Assembly.UnsafeLoadFrom(pdfSharpXpsDllLoc);
+                Assembly.UnsafeLoadFrom(serializerDllLoc);
+
                 // This makes a blocking web request during startup, which delays ribbon setup
                 // while it waits. Failure only leaves ExternalIP empty.
                 ExternalIP = GetExternalIP();
@@ -275,13 +276,13 @@ namespace RalmeNo
             // The internal name SweetTagitCmd is also used on the dev tab, since the two live on
             // separate panels. The last argument is the full class name loaded from this assembly
             // when the button is clicked.
-            PushButtonData pbFnDs = new PushButtonData("SweetTagitCmd", "ProductTAG", Assembly.GetExecutingAssembly().Location, "RalmeNo.SweetsTagitCmd");
-            PushButton pbFnDs1 = pdPanel.AddItem(pbFnDs) as PushButton;
-            pbFnDs1.ItemText = "Product Data";
-            pbFnDs1.ToolTip = "Select an item in your project. Then click Product Data to add data to your model.";
-            pbFnDs1.LargeImage = AlviRo.JpgImageSource(@"RalmeNo.Resources.sweetslogo24x24.jpg");
-            pbFnDs1.Image = AlviRo.JpgImageSource(@"RalmeNo.Resources.sweetslogo24x24.jpg");
-            pbFnDs1.SetContextualHelp(contextHelp);
+            PushButtonData pbTagit = new PushButtonData("SweetTagitCmd", "ProductTAG", Assembly.GetExecutingAssembly().Location, "RalmeNo.SweetsTagitCmd");
+            PushButton pbTagit1 = pdPanel.AddItem(pbTagit) as PushButton;
+            pbTagit1.ItemText = "Product Data";
+            pbTagit1.ToolTip = "Select an item in your project. Then click Product Data to add data to your model.";
+            pbTagit1.LargeImage = AlviRo.JpgImageSource(@"RalmeNo.Resources.sweetslogo24x24.jpg");
+            pbTagit1.Image = AlviRo.JpgImageSource(@"RalmeNo.Resources.sweetslogo24x24.jpg");
+            pbTagit1.SetContextualHelp(contextHelp);
 
             RibbonPanel partlookUpPanel = _cachedUiCtrApp.CreateRibbonPanel(sweetsRibbonName, "Search for Content");
             PushButtonData pbBIM = new PushButtonData("BIMCmd", "BIM", Assembly.GetExecutingAssembly().Location, "RalmeNo.SweetsBIMCmd");
@@ -415,13 +416,13 @@ namespace RalmeNo
             tBox.SetContextualHelp(contextHelp);
 
             RibbonPanel sweetPanel = _cachedUiCtrApp.CreateRibbonPanel(sweetsDevRibbonName, "Sweets");
-            PushButtonData pbFnDs = new PushButtonData("SweetTagitCmd", "ProductTAG", Assembly.GetExecutingAssembly().Location, "RalmeNo.SweetsTagitCmd");
-            PushButton pbFnDs1 = sweetPanel.AddItem(pbFnDs) as PushButton;
-            pbFnDs1.ItemText = "ProductTAG";
-            pbFnDs1.ToolTip = "Sweets ProductTAG Command";
-            pbFnDs1.LargeImage = AlviRo.PngImageSource(@"RalmeNo.Resources.23x23_green_ProductTAG.png");
-            pbFnDs1.Image = AlviRo.PngImageSource(@"RalmeNo.Resources.23x23_green_ProductTAG.png");
-            pbFnDs1.SetContextualHelp(contextHelp);
+            PushButtonData pbTagit = new PushButtonData("SweetTagitCmd", "ProductTAG", Assembly.GetExecutingAssembly().Location, "RalmeNo.SweetsTagitCmd");
+            PushButton pbTagit1 = sweetPanel.AddItem(pbTagit) as PushButton;
+            pbTagit1.ItemText = "ProductTAG";
+            pbTagit1.ToolTip = "Sweets ProductTAG Command";
+            pbTagit1.LargeImage = AlviRo.PngImageSource(@"RalmeNo.Resources.23x23_green_ProductTAG.png");
+            pbTagit1.Image = AlviRo.PngImageSource(@"RalmeNo.Resources.23x23_green_ProductTAG.png");
+            pbTagit1.SetContextualHelp(contextHelp);
 
             PushButtonData pbDelProps = new PushButtonData("DeleteProps", "DelProps", Assembly.GetExecutingAssembly().Location, "RalmeNo.Commands.DeleteProperties");
             PushButton pbDelProps1 = sweetPanel.AddItem(pbDelProps) as PushButton;

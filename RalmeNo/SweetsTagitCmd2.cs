@@ -60,7 +60,7 @@ namespace RalmeNo {
                     TaskDialog.Show("Sweets Product Data", "Project file has not been saved since it was created. Please save the project file and run the command again");
                     return Result.Cancelled;
                 }
-                ICollection<ElementId> selElements = commandData.Application.ActiveUIDocument.Selection.GetElementIds(); ;
+                ICollection<ElementId> selElements = commandData.Application.ActiveUIDocument.Selection.GetElementIds();
                 if (selElements.Count == 0) {
                     // Keeps prompting until the picked element belongs to a known category, so the
                     // only way out of this loop is a valid pick or Escape.

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using RalmeNo.Utilities;
 using FileAttributes = System.IO.FileAttributes;
-using WallType = Autodesk.Revit.DB.Wall;
 using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
 using System.Runtime.InteropServices;
 
@@ -228,7 +227,7 @@ namespace RalmeNo.BrowserHelper
             // Stays empty when no cast matches, or when a looked-up type is missing. An empty
             // value blocks the image download.
             _familyType = string.Empty;
-            var wall = element as WallType;
+            var wall = element as Wall;
             if (wall != null)
             {
                 // _familyType becomes "FamilyName_TypeName". For example, a "Basic Wall" of type
@@ -1072,9 +1071,7 @@ namespace RalmeNo.BrowserHelper
                     SetSweetsTagToMaterial(doc, url, imageurl, mName, pName, cost, code, mat, deletePropFeilds);
                 }
             }
-            // WallType is the alias for Wall declared in the using lines, so this tests for a wall
-            // instance.
-            var wall = famInst as WallType;
+            var wall = famInst as Wall;
             if (wall == null) { return; }
             SetSweetsTagToWallSweepsMaterials(wall, url, imageurl, mName, pName, cost, code, deletePropFeilds);
         }

@@ -27,8 +27,8 @@ namespace RalmeNo.Implementation
         {
             // All the transactions below are merged into one undo step by Assimilate. If an
             // exception escapes before that, the group is never finished.
-            var tsg1 = new TransactionGroup(uiDocument.Document, "Create schedules and sheets");
-            tsg1.Start();
+            var transGroup = new TransactionGroup(uiDocument.Document, "Create schedules and sheets");
+            transGroup.Start();
             var selectedBuiltInCats = new List<BuiltInCategory>();
             var existingScheduleViewNameList = new List<string>();
             var builtinCatDict = new SortedDictionary<string, BuiltInCategory>();
@@ -42,7 +42,7 @@ namespace RalmeNo.Implementation
                     // Existing schedules are collected again for each category, because earlier
                     // iterations may have deleted some.
                     var filteredElementCollector = new FilteredElementCollector(uiDocument.Document).OfClass(typeof(ViewSchedule)).ToList();
-                    var flag = false;
+                    var addCategory = false;
                     using (Transaction transaction = new Transaction(uiDocument.Document, "View Schedule"))
                     {
                         try
@@ -51,34 +51,34 @@ namespace RalmeNo.Implementation
 
                             // This name must match the name CreateSchedules assigns, or an
                             // existing schedule would never be detected.
-                            string cmbvalue = string.Format("Reports_" + categoryNameListValue.Name + " Schedule"); ;
+                            string cmbvalue = string.Format("Reports_" + categoryNameListValue.Name + " Schedule");
 
-                            // Every schedule with a different name sets flag back to true. Only
-                            // the Yes or No on a matching name decides the outcome, and No breaks
-                            // out of the loop so it is final.
-                            foreach (var luelement in filteredElementCollector)
+                            // Every schedule with a different name sets addCategory back to true.
+                            // Only the Yes or No on a matching name decides the outcome, and No
+                            // breaks out of the loop so it is final.
+                            foreach (var existingSchedule in filteredElementCollector)
                             {
-                                if (cmbvalue == luelement.Name)
+                                if (cmbvalue == existingSchedule.Name)
                                 {
-                                    if (MessageBox.Show("All change will be lost for selected default Schedule " + luelement.Name + "?", "Confirmation", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                                    if (MessageBox.Show("All change will be lost for selected default Schedule " + existingSchedule.Name + "?", "Confirmation", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                                     {
-                                        uiDocument.Document.Delete(luelement.Id);
+                                        uiDocument.Document.Delete(existingSchedule.Id);
                                         selBuildinCatName = categoryNameListValue.BuildingCategories;
                                         selBuildinCatVal = categoryNameListValue.Name;
-                                        flag = true;
+                                        addCategory = true;
                                     }
                                     else
                                     {
                                         // Schedules the user chose to keep are recorded here and
                                         // handed on to GetExistingViewSchedules.
-                                        existingScheduleViewNameList.Add(luelement.Name);
-                                        flag = false;
+                                        existingScheduleViewNameList.Add(existingSchedule.Name);
+                                        addCategory = false;
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    flag = true;
+                                    addCategory = true;
                                     selBuildinCatName = categoryNameListValue.BuildingCategories;
                                     selBuildinCatVal = categoryNameListValue.Name;
                                 }
@@ -88,12 +88,12 @@ namespace RalmeNo.Implementation
                             // category is accepted here.
                             if (filteredElementCollector.Count <= 0)
                             {
-                                flag = true;
+                                addCategory = true;
                                 selBuildinCatName = categoryNameListValue.BuildingCategories;
                                 selBuildinCatVal = categoryNameListValue.Name;
                             }
 
-                            if (flag)
+                            if (addCategory)
                             {
                                 // Dictionary.Add throws on a duplicate category name. The catch
                                 // then rolls back this category's transaction, including any
@@ -119,7 +119,6 @@ namespace RalmeNo.Implementation
                 // order and not in list order.
                 var viewScheduleList = CreateSchedules(uiDocument, SelectedBuildinCategories, builtinCatDict);
                 AlviRo.GetExistingViewSchedules(doc, CategoryNameList, existingScheduleViewNameList, builtinCatDict);
-                string cmbvalue1 = string.Empty;
                 ProjectReportsDlgVm vmNew = new ProjectReportsDlgVm();
                 foreach (ViewSchedule v in viewScheduleList)
                 {
@@ -135,7 +134,7 @@ namespace RalmeNo.Implementation
                         }
                     }
                 }
-                tsg1.Assimilate();
+                transGroup.Assimilate();
             }
         }
 
@@ -205,13 +204,13 @@ namespace RalmeNo.Implementation
                         // Categories that have no elements in the document get no schedule.
                         if (collector.ToElementIds().Count == 0)
                             continue;
-                        ElementId elem = ElementId.InvalidElementId;
+                        ElementId areaSchemeId = ElementId.InvalidElementId;
                         // Area schedules need an area scheme id. Every other category passes
                         // InvalidElementId.
                         if (kvp.Value == BuiltInCategory.OST_Areas)
                         {                            
-                            elem = new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_AreaSchemes).FirstElementId();
-                            if (elem == null || elem == ElementId.InvalidElementId)
+                            areaSchemeId = new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_AreaSchemes).FirstElementId();
+                            if (areaSchemeId == null || areaSchemeId == ElementId.InvalidElementId)
                             {
                                 continue;
                             }
@@ -219,8 +218,7 @@ namespace RalmeNo.Implementation
 
                         try
                         {
-                            ViewSchedule vs = ViewSchedule.CreateSchedule(document, new ElementId(kvp.Value), elem);
-                            string viewscheduleName = vs.ViewName;
+                            ViewSchedule vs = ViewSchedule.CreateSchedule(document, new ElementId(kvp.Value), areaSchemeId);
                             // Renaming throws if a view with this name already exists. The inner
                             // catch then skips this category's field setup, but the view is
                             // already in the result list.

@@ -35,7 +35,6 @@ using ComboBox = System.Windows.Controls.ComboBox;
 using DataGrid = System.Windows.Controls.DataGrid;
 using File = System.IO.File;
 using LogicalOrFilter = Autodesk.Revit.DB.LogicalOrFilter;
-using Message = Autodesk.Revit.UI.Result;
 using Path = System.IO.Path;
 using Rectangle = System.Drawing.Rectangle;
 using Selection = Autodesk.Revit.UI.Selection;
@@ -510,7 +509,7 @@ namespace RalmeNo.Utilities
         /// <summary>
         /// Merges three sources without duplicates: the element's own non-paint material ids, the
         /// ids held in material-typed parameters on the element, and those on its type. An element
-        /// with no type (a type id of -1) contributes only the first two.
+        /// with no type (an invalid type id) contributes only the first two.
         /// </summary>
         internal static ICollection<ElementId> GetMaterialIds(this Element element)
         {
@@ -527,7 +526,7 @@ namespace RalmeNo.Utilities
                 matIds.Add(id);
             }
             var typeId = element.GetTypeId();
-            if (typeId != null && typeId.IntegerValue != -1)
+            if (typeId != null && typeId != ElementId.InvalidElementId)
             {
                 var elementType = doc.GetElement(typeId);
                 if (elementType != null)
@@ -1022,13 +1021,13 @@ namespace RalmeNo.Utilities
             {
                 // Only the first frame is returned. With BitmapCacheOption.Default, decoding may
                 // still need the stream, so the stream is not closed here.
-                PngBitmapDecoder bsid =
+                PngBitmapDecoder decoder =
                     new PngBitmapDecoder(
                         imageResource,
                         BitmapCreateOptions.PreservePixelFormat,
                         BitmapCacheOption.Default);
 
-                return bsid.Frames[0];
+                return decoder.Frames[0];
             }
             return null;
         }
@@ -1047,13 +1046,13 @@ namespace RalmeNo.Utilities
 
             if (imageResource != null)
             {
-                BmpBitmapDecoder bsid =
+                BmpBitmapDecoder decoder =
                     new BmpBitmapDecoder(
                         imageResource,
                         BitmapCreateOptions.PreservePixelFormat,
                         BitmapCacheOption.Default);
 
-                return bsid.Frames[0];
+                return decoder.Frames[0];
             }
             return null;
         }
@@ -1072,13 +1071,13 @@ namespace RalmeNo.Utilities
 
             if (imageResource != null)
             {
-                JpegBitmapDecoder bsid =
+                JpegBitmapDecoder decoder =
                     new JpegBitmapDecoder(
                         imageResource,
                         BitmapCreateOptions.PreservePixelFormat,
                         BitmapCacheOption.Default);
 
-                return bsid.Frames[0];
+                return decoder.Frames[0];
             }
 
             return null;
@@ -1237,7 +1236,7 @@ namespace RalmeNo.Utilities
                                     if (param_name == "Mark")
                                     {
                                         vs.Definition.ClearFields();
-                                        if (str_param_id == "-1001203")
+                                        if (str_param_id == ((int)BuiltInParameter.ALL_MODEL_MARK).ToString())
                                         {
                                             vs.Definition.AddField(sf);
                                             break;
@@ -1259,14 +1258,14 @@ namespace RalmeNo.Utilities
                                     string param_name = sf.GetName(doc);
                                     string str_param_id = sf.ParameterId.ToString();
                                     // Documentfamilyname,Documentname and count from the default fields
-                                    if (param_name == "Family and Type" && str_param_id == "-1002052")
+                                    if (param_name == "Family and Type" && str_param_id == ((int)BuiltInParameter.ELEM_FAMILY_AND_TYPE_PARAM).ToString())
                                     {
                                         ScheduleField sfield = vs.Definition.AddField(sf);
-                                        ScheduleSortGroupField tobg = new ScheduleSortGroupField(sfield.FieldId);
+                                        ScheduleSortGroupField sortGroupField = new ScheduleSortGroupField(sfield.FieldId);
                                         // Family and Type is also added as a sort and group field,
                                         // so identical types collapse into one row once itemizing
                                         // is turned off below.
-                                        vs.Definition.AddSortGroupField(tobg);
+                                        vs.Definition.AddSortGroupField(sortGroupField);
                                         break;
 
                                     }
@@ -1286,13 +1285,13 @@ namespace RalmeNo.Utilities
                                     string param_name = sf.GetName(doc);
                                     string str_param_id = sf.ParameterId.ToString();
                                     // Documentfamilyname,Documentname and count from the default fields
-                                    if (param_name == "Manufacturer" && str_param_id == "-1010108")
+                                    if (param_name == "Manufacturer" && str_param_id == ((int)BuiltInParameter.ALL_MODEL_MANUFACTURER).ToString())
                                     {
-                                        ScheduleField sfdMail = vs.Definition.AddField(sf);
-                                        ScheduleSortGroupField tobg = new ScheduleSortGroupField(sfdMail.FieldId);
+                                        ScheduleField sfield = vs.Definition.AddField(sf);
+                                        ScheduleSortGroupField sortGroupField = new ScheduleSortGroupField(sfield.FieldId);
                                         // Manufacturer is added as a second sort and group level,
                                         // after Family and Type.
-                                        vs.Definition.AddSortGroupField(tobg);
+                                        vs.Definition.AddSortGroupField(sortGroupField);
                                         break;
 
                                     }
@@ -1311,9 +1310,9 @@ namespace RalmeNo.Utilities
                                     string param_name = sf.GetName(doc);
                                     string str_param_id = sf.ParameterId.ToString();
                                     // Documentfamilyname,Documentname and count from the default fields
-                                    if (param_name == "Model" && str_param_id == "-1010109")
+                                    if (param_name == "Model" && str_param_id == ((int)BuiltInParameter.ALL_MODEL_MODEL).ToString())
                                     {
-                                        ScheduleField sfdMail = vs.Definition.AddField(sf);
+                                        vs.Definition.AddField(sf);
                                         break;
 
                                     }
@@ -1333,12 +1332,12 @@ namespace RalmeNo.Utilities
                                     string param_name = sf.GetName(doc);
                                     string str_param_id = sf.ParameterId.ToString();
                                     // Documentfamilyname,Documentname and count from the default fields
-                                    if (param_name == "Cost" && str_param_id == "-1001205")
+                                    if (param_name == "Cost" && str_param_id == ((int)BuiltInParameter.ALL_MODEL_COST).ToString())
                                     {
-                                        ScheduleField sfdMail = vs.Definition.AddField(sf);
+                                        ScheduleField sfield = vs.Definition.AddField(sf);
                                         // Cost is totalled, so grouped rows and the grand total
                                         // show the summed cost.
-                                        sfdMail.HasTotals = true;
+                                        sfield.HasTotals = true;
                                         break;
 
                                     }

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media.Animation;
 using Binding = System.Windows.Data.Binding;
-using Check = System.Windows.Controls.Primitives.ToggleButton;
 using TextBox = System.Windows.Controls.TextBox;
 
 namespace RalmeNo.Summary.View
