@@ -26,10 +26,10 @@ namespace RalmeNo.Dialogs
             Version InfoVer = Assembly.GetExecutingAssembly().GetName().Version;
             bldVer.Content = InfoVer;
             // build time
-            DateTime bloadtime = AlviRo.GetLinkerTime(Assembly.GetExecutingAssembly(), TimeZoneInfo.Utc);
+            DateTime linkTime = AlviRo.GetLinkerTime(Assembly.GetExecutingAssembly(), TimeZoneInfo.Utc);
             // Formats the UTC link time as date and 24-hour time without padding, e.g. 2:05 PM on
             // 3 Jan 2020 gives "20200103__1405(x64)".
-            string buildtime = string.Format("{0}__{1}(x64)", bloadtime.ToString("yyyyMMdd"), bloadtime.ToString("Hmm"));
+            string buildtime = string.Format("{0}__{1}(x64)", linkTime.ToString("yyyyMMdd"), linkTime.ToString("Hmm"));
             bldDate.Content = buildtime;
         }
 
