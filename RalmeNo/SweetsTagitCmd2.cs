@@ -148,7 +148,6 @@ namespace RalmeNo {
                 if (model != null && !model.HasBrowserViewOpen) {
                     // force delivery new Compound Elevation Construction String because the Construction String Editor was closed .
                     if (famInstance != null) {
-                        var cat = AlviRo.GetKnownCategory(famInstance.Category.Name);
                         AlviRo.SendPostData(CachedUiApp.ActiveUIDocument);
                     }
                 }

@@ -2840,8 +2840,6 @@ namespace RalmeNo.Dialogs
 
         private void scheduleselbutCommand(ExternalCommandData commandData)
         {
-            UIApplication uiApp = commandData.Application;
-            Document doc = uiApp.ActiveUIDocument.Document;
 
 
             {
@@ -3065,7 +3063,6 @@ namespace RalmeNo.Dialogs
             string mSelectedprojlocationName = TitleName;
 
             String xmlInfoFileName = Path.Combine(new string[] { mSelectedprojlocationName + ".dda" });
-            var xmlInfoFileInfo = new FileInfo(xmlInfoFileName);
             string FullName = Path.Combine(mFilepath, xmlInfoFileName);
             Serialize(mProjectReportInfo, FullName);
 
@@ -3155,8 +3152,6 @@ namespace RalmeNo.Dialogs
             string mSelectedprojlocationName = TitleName;
 
             String xmlInfoFileName = Path.Combine(new string[] { mSelectedprojlocationName + ".dda" });
-            var xmlInfoFileInfo = new FileInfo(xmlInfoFileName);
-            string mFullNameWithoutFilePath = Path.Combine(mFilepath, xmlInfoFileName);
             SaveFileDialog dialog = new SaveFileDialog();
             dialog.Filter = "(*.dda)|*.dda"; // Filter files by extension
 

@@ -99,7 +99,7 @@ namespace RalmeNo.Export
                 Height = 300
             };
             ViewscheduleNamevm ViewModel = new ViewscheduleNamevm(commandData);
-            ViewscheduleNameBar.DataContext = ViewModel as ViewscheduleNamevm;
+            ViewscheduleNameBar.DataContext = ViewModel;
             System.Windows.Interop.WindowInteropHelper helper = new System.Windows.Interop.WindowInteropHelper(ViewscheduleNameBar);
             // Owning the dialog by the host's main window handle keeps it in front of the host and
             // makes ShowDialog modal to it.

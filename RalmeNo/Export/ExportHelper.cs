@@ -39,30 +39,28 @@ namespace RalmeNo.Export
         public static List<Element> FindAllRoofsCeilingsFloorsAndStairs(Document doc)
         {
             List<Element> roofsCeilingsFloorsAndStairs = new List<Element>();
-            var collector1 = new FilteredElementCollector(doc);
-            // The variable names do not match the categories: this one holds stair railings, and
-            // the filters below hold roofs, floors and stairs.
-            var roofCategoryFilter = new ElementCategoryFilter(BuiltInCategory.OST_StairsRailing, false);
-            var floorCategoryFilter = new ElementCategoryFilter(BuiltInCategory.OST_Ceilings, false);
+            var collector = new FilteredElementCollector(doc);
+            var railingCategoryFilter = new ElementCategoryFilter(BuiltInCategory.OST_StairsRailing, false);
+            var ceilingCategoryFilter = new ElementCategoryFilter(BuiltInCategory.OST_Ceilings, false);
 
-            collector1.WherePasses(floorCategoryFilter);
-            collector1.UnionWith(new FilteredElementCollector(doc).WherePasses(roofCategoryFilter));
+            collector.WherePasses(ceilingCategoryFilter);
+            collector.UnionWith(new FilteredElementCollector(doc).WherePasses(railingCategoryFilter));
 
-            var ceilingCategoryFilter = new ElementCategoryFilter(BuiltInCategory.OST_Roofs, false);
-            collector1.UnionWith(new FilteredElementCollector(doc).WherePasses(ceilingCategoryFilter));
+            var roofCategoryFilter = new ElementCategoryFilter(BuiltInCategory.OST_Roofs, false);
+            collector.UnionWith(new FilteredElementCollector(doc).WherePasses(roofCategoryFilter));
 
-            var beamsCategoryFilter = new ElementCategoryFilter(BuiltInCategory.OST_Floors, false);
-            collector1.UnionWith(new FilteredElementCollector(doc).WherePasses(beamsCategoryFilter));
+            var floorCategoryFilter = new ElementCategoryFilter(BuiltInCategory.OST_Floors, false);
+            collector.UnionWith(new FilteredElementCollector(doc).WherePasses(floorCategoryFilter));
 
             var stairsCategoryFilter = new ElementCategoryFilter(BuiltInCategory.OST_Stairs, false);
-            collector1.UnionWith(new FilteredElementCollector(doc).WherePasses(stairsCategoryFilter));
+            collector.UnionWith(new FilteredElementCollector(doc).WherePasses(stairsCategoryFilter));
 
-            ElementIsElementTypeFilter filter1 = new ElementIsElementTypeFilter(true);
+            ElementIsElementTypeFilter instanceFilter = new ElementIsElementTypeFilter(true);
             // Must run after all the unions, so that type elements from every category are
             // removed, not just those from the first one.
-            collector1.IntersectWith(new FilteredElementCollector(doc).WherePasses(filter1));
+            collector.IntersectWith(new FilteredElementCollector(doc).WherePasses(instanceFilter));
 
-            roofsCeilingsFloorsAndStairs = collector1.ToList();
+            roofsCeilingsFloorsAndStairs = collector.ToList();
 
             return roofsCeilingsFloorsAndStairs;
         }

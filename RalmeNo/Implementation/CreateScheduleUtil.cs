@@ -29,7 +29,6 @@ namespace RalmeNo.Implementation
             // exception escapes before that, the group is never finished.
             var transGroup = new TransactionGroup(uiDocument.Document, "Create schedules and sheets");
             transGroup.Start();
-            var selectedBuiltInCats = new List<BuiltInCategory>();
             var existingScheduleViewNameList = new List<string>();
             var builtinCatDict = new SortedDictionary<string, BuiltInCategory>();
             SelectedBuildinCategories = new List<BuiltInCategory>();
@@ -119,7 +118,6 @@ namespace RalmeNo.Implementation
                 // order and not in list order.
                 var viewScheduleList = CreateSchedules(uiDocument, SelectedBuildinCategories, builtinCatDict);
                 AlviRo.GetExistingViewSchedules(doc, CategoryNameList, existingScheduleViewNameList, builtinCatDict);
-                ProjectReportsDlgVm vmNew = new ProjectReportsDlgVm();
                 foreach (ViewSchedule v in viewScheduleList)
                 {
                     bodySection = v.GetTableData().GetSectionData(SectionType.Body);

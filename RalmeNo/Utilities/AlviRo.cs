@@ -1201,7 +1201,7 @@ namespace RalmeNo.Utilities
             IList<Element> ViewScheduleElements =
                new FilteredElementCollector(doc)
                .OfClass(typeof(ViewSchedule))
-               .ToElements() as IList<Element>;
+               .ToElements();
 
                     List<ViewSchedule> viewSchedules= new List<ViewSchedule>();
             foreach (ViewSchedule vs in ViewScheduleElements)
@@ -1496,7 +1496,7 @@ namespace RalmeNo.Utilities
             FilteredElementCollector filtColl = new FilteredElementCollector(doc);
 
             IList<Element> linkList =
-               filtColl.OfCategory(BuiltInCategory.OST_RvtLinks).OfClass(typeof(RevitLinkType)).ToElements() as IList<Element>;
+               filtColl.OfCategory(BuiltInCategory.OST_RvtLinks).OfClass(typeof(RevitLinkType)).ToElements();
 
 
             // One list is shared down the recursion, so a model that several links nest, or a

@@ -164,7 +164,6 @@ namespace RalmeNo.Summary.ViewModel
             {
                 mTitleName = value;
                 OnPropertyChanged("TitleName");
-                var projectreportcmd = new ProjectReportCmd();
                
 
             }
