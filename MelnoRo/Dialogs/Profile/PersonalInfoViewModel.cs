@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
 using RalmeNo.Utilities;
@@ -1031,13 +1030,5 @@ namespace MelnoRo.Dialogs.Profile
 		}
 
         #endregion
-	}
-
-	public partial class ProfessionalInfo : UserControl
-	{
-		public ProfessionalInfo()
-		{
-			this.InitializeComponent();
-		}
 	}
 }

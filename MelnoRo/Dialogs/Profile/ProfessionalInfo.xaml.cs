@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace MelnoRo.Dialogs.Profile
+{
+	public partial class ProfessionalInfo : UserControl
+	{
+		public ProfessionalInfo()
+		{
+			this.InitializeComponent();
+		}
+	}
+}
