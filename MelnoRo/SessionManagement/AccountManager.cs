@@ -50,7 +50,7 @@ namespace MelnoRo.SessionManagement
             String sessionID = SessionProvider.GetCurrentSession().SessionID;
 
             AccountService service = new AccountService();
-            return service.SendAccountsRequest(account, SessionProvider.GetCurrentSession().SessionID);
+            return service.SendAccountsRequest(account, sessionID);
         }
 
     }

@@ -167,9 +167,8 @@ namespace MelnoRo.Dialogs.Profile
                 }
             };
 
-            // Despite its name, this list holds the project preference code, not a question.
-            List<string> secretChoicesQuestion = new List<string>();
-            secretChoicesQuestion.Add("COMMERCIAL");
+            List<string> projectPreferences = new List<string>();
+            projectPreferences.Add("COMMERCIAL");
 
             List<string> licesses = new List<string>();
             licesses.Add("ARCHITECT");
@@ -181,7 +180,7 @@ namespace MelnoRo.Dialogs.Profile
             result.PhoneExtension = "123";
             result.FaxNumber = "123-456-7890";
 
-            result.ProjectPreferences = secretChoicesQuestion.ToArray();
+            result.ProjectPreferences = projectPreferences.ToArray();
             result.LicenseCertifications = licesses.ToArray();
 
             // Only one demographic entry is sent, fewer than the six that
