@@ -552,8 +552,7 @@ namespace RalmeNo.Export
         /// </summary>
         public static string UrlEncodedString(string str)
         {
-            // Both branches of the conditional return str unchanged.
-            return string.IsNullOrEmpty(str) ? str : str;
+            return str;
         }
         /// <summary>
         ///     Get revit family name
@@ -648,13 +647,13 @@ namespace RalmeNo.Export
             // Reads the text value of the parameter named "95 CSI". Returns empty when it is
             // absent or non-text.
             var retVal = string.Empty;
-            const string strPram = "95 CSI";
-            var pram1 = AlviRo.GetParameter(element, strPram);
-            if (pram1 != null)
+            const string strParam = "95 CSI";
+            var param = AlviRo.GetParameter(element, strParam);
+            if (param != null)
             {
-                if (pram1.StorageType == Autodesk.Revit.DB.StorageType.String)
+                if (param.StorageType == Autodesk.Revit.DB.StorageType.String)
                 {
-                    retVal = pram1.AsString();
+                    retVal = param.AsString();
                 }
             }
 
@@ -670,13 +669,13 @@ namespace RalmeNo.Export
             // Reads the text value of the parameter named "04 CSI". Returns empty when it is
             // absent or non-text.
             var retVal = string.Empty;
-            const string strPram = "04 CSI";
-            var pram1 = AlviRo.GetParameter(element, strPram);
-            if (pram1 != null)
+            const string strParam = "04 CSI";
+            var param = AlviRo.GetParameter(element, strParam);
+            if (param != null)
             {
-                if (pram1.StorageType == Autodesk.Revit.DB.StorageType.String)
+                if (param.StorageType == Autodesk.Revit.DB.StorageType.String)
                 {
-                    retVal = pram1.AsString();
+                    retVal = param.AsString();
                 }
             }
             return retVal;
