@@ -139,8 +139,7 @@ namespace RalmeNo.Utilities {
         public static double GetLengthValue(Element element, string paramStr) {
             double val = 0;
 
-            var param = paramStr;
-            var parm = AlviRo.GetParameter(element, param);
+            var parm = AlviRo.GetParameter(element, paramStr);
             if (parm != null && parm.StorageType == StorageType.Double) {
                 val = parm.AsDouble();
             }
