@@ -84,7 +84,6 @@ namespace RalmeNo
                 Assembly.UnsafeLoadFrom(pdfSharpDllLoc);
                 Assembly.UnsafeLoadFrom(pdfSharpXpsDllLoc);
                 Assembly.UnsafeLoadFrom(serializerDllLoc);
-
                 // This makes a blocking web request during startup, which delays ribbon setup
                 // while it waits. Failure only leaves ExternalIP empty.
                 ExternalIP = GetExternalIP();

@@ -2840,8 +2840,6 @@ namespace RalmeNo.Dialogs
 
         private void scheduleselbutCommand(ExternalCommandData commandData)
         {
-
-
             {
                 Process p1 = Process.GetCurrentProcess();
                 ViewscheduleNameBar = new Window()
